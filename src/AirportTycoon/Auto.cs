@@ -1,5 +1,4 @@
 using UnityEngine;
-using SampleCoder;
 using System.Collections.Generic;
 using UnityEngine.AI;
 using System.Collections;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SampleCoder;
 using System.Collections.Generic;
 using UnityEngine.AI;
 

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using SampleCoder.Extension;
 using System;
 using System.Collections.Generic;
-using SampleCoder;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using System.Linq;
 

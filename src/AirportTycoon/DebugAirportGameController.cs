@@ -2,8 +2,6 @@ using UnityEngine;
 using AirportTycoon;
 using System;
 using System.Collections.Generic;
-using SampleCoder;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 namespace AirportTycoon

@@ -51,7 +51,7 @@ public class SceneMouse : MonoBehaviour {
 		if(UIManager.Instance.ShopWindow.activeInHierarchy)
 		{
 			AnalyticsWizard.Instance.TapResume();
-			AnalyticsWizard.Instance.GetComponent<AnalyticsWindow>().ApplyWindow(eAnalyticsWindow.Shop);
+			AnalyticsWizard.Instance.GetComponent<AnalyticsWindow>().ApplyWindow(5);
 		}
 		
 		// A null or empty ForClose just closes nothing.
