@@ -57,82 +57,90 @@ public static class Host
 			return true;
 		string arg = words.Length > 1 ? words[1] : "";
 		float Num(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
-		switch (words[0])
+		try
 		{
-			case "wait": Wait(Num(1)); break;
-			case "click":
-				var button = Find(arg)?.GetComponent<Button>();
-				if (button == null || !button.gameObject.activeInHierarchy || !button.interactable)
-					output.WriteLine("not clickable: " + arg);
-				else
-					button.onClick.Invoke();
-				Frames(1);
-				break;
-			case "press":
-				var target = Find(arg);
-				if (target == null) { output.WriteLine("not found: " + arg); break; }
-				MoveMouse(target.transform.position.x, target.transform.position.y);
-				pressed = target;
-				Send(target, t => t.OnPointerDown(Pointer()));
-				Frames(1);
-				break;
-			case "mouse": MoveMouse(Num(1), Num(2)); Frames(1); break;
-			case "release":
-				if (pressed != null)
-					Send(pressed, t => t.OnPointerUp(Pointer()));
-				pressed = null;
-				Input.mouseButtonUp = true;
-				Frames(1);
-				break;
-			case "tap":
-				var obj = Find(arg);
-				if (obj == null) { output.WriteLine("not found: " + arg); break; }
-				obj.SendMessage("OnMouseDown");
-				UnityEngine.Object.FindObjectOfType<SceneMouse>()?.GetComponent<Button>().onClick.Invoke();
-				Frames(1);
-				break;
-			case "key":
-				var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
-				Input.SetKey(key, true);
-				Wait(Num(2));
-				Input.SetKey(key, false);
-				break;
-			case "pinch":
-				int frames = Mathf.CeilToInt(Num(3) / FrameTime);
-				for (int i = 0; i <= frames; i++)
-				{
-					float d = Mathf.Lerp(Num(1), Num(2), (float)i / frames);
-					Input.touches = new[] { new Touch { position = new Vector2(640 - d / 2, 360) }, new Touch { position = new Vector2(640 + d / 2, 360) } };
+			switch (words[0])
+			{
+				case "wait": Wait(Num(1)); break;
+				case "click":
+					var button = Find(arg)?.GetComponent<Button>();
+					if (button == null || !button.gameObject.activeInHierarchy || !button.interactable)
+						output.WriteLine("not clickable: " + arg);
+					else
+						button.onClick.Invoke();
 					Frames(1);
-				}
-				Input.touches = new Touch[0];
-				break;
-			case "slide":
-				var slider = Find(arg)?.GetComponent<Slider>();
-				if (slider == null) output.WriteLine("not found: " + arg);
-				else slider.value = Num(2);
-				Frames(1);
-				break;
-			case "console":
-				if (arg == "addmoney") DevConsole.AddMoney(int.Parse(words[2]));
-				else if (arg == "clearprefs") DevConsole.ClearPrefs();
-				Frames(1);
-				break;
-			case "ads": Adverts.ClearPrefs(); Frames(1); break;
-			case "screen":
-				foreach (var text in Texts())
-					output.WriteLine(PathOf(text.gameObject) + ": " + text.text);
-				break;
-			case "show":
-				var shown = Find(arg);
-				output.WriteLine(shown == null ? "not found: " + arg : Describe(shown));
-				break;
-			case "find":
-				foreach (var go in All().Where(g => g.name.IndexOf(arg, StringComparison.OrdinalIgnoreCase) >= 0))
-					output.WriteLine(PathOf(go) + (go.activeInHierarchy ? "" : " (inactive)"));
-				break;
-			case "quit": PlayerPrefs.Save(); return false;
-			default: output.WriteLine("unknown command: " + words[0]); break;
+					break;
+				case "press":
+					var target = Find(arg);
+					if (target == null) { output.WriteLine("not found: " + arg); break; }
+					MoveMouse(target.transform.position.x, target.transform.position.y);
+					pressed = target;
+					Send(target, t => t.OnPointerDown(Pointer()));
+					Frames(1);
+					break;
+				case "mouse": MoveMouse(Num(1), Num(2)); Frames(1); break;
+				case "release":
+					if (pressed != null)
+						Send(pressed, t => t.OnPointerUp(Pointer()));
+					pressed = null;
+					Input.mouseButtonUp = true;
+					Frames(1);
+					break;
+				case "tap":
+					var obj = Find(arg);
+					if (obj == null) { output.WriteLine("not found: " + arg); break; }
+					obj.SendMessage("OnMouseDown");
+					UnityEngine.Object.FindObjectOfType<SceneMouse>()?.GetComponent<Button>().onClick.Invoke();
+					Frames(1);
+					break;
+				case "key":
+					var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+					Input.SetKey(key, true);
+					Wait(Num(2));
+					Input.SetKey(key, false);
+					break;
+				case "pinch":
+					int frames = Mathf.CeilToInt(Num(3) / FrameTime);
+					for (int i = 0; i <= frames; i++)
+					{
+						float d = Mathf.Lerp(Num(1), Num(2), (float)i / frames);
+						Input.touches = new[] { new Touch { position = new Vector2(640 - d / 2, 360) }, new Touch { position = new Vector2(640 + d / 2, 360) } };
+						Frames(1);
+					}
+					Input.touches = new Touch[0];
+					break;
+				case "slide":
+					var slider = Find(arg)?.GetComponent<Slider>();
+					if (slider == null) output.WriteLine("not found: " + arg);
+					else slider.value = Num(2);
+					Frames(1);
+					break;
+				case "console":
+					if (arg == "addmoney") DevConsole.AddMoney(int.Parse(words[2]));
+					else if (arg == "clearprefs") DevConsole.ClearPrefs();
+					Frames(1);
+					break;
+				case "ads": Adverts.ClearPrefs(); Frames(1); break;
+				case "screen":
+					foreach (var text in Texts())
+						output.WriteLine(PathOf(text.gameObject) + ": " + text.text);
+					break;
+				case "show":
+					var shown = Find(arg);
+					output.WriteLine(shown == null ? "not found: " + arg : Describe(shown));
+					break;
+				case "find":
+					foreach (var go in All().Where(g => g.name.IndexOf(arg, StringComparison.OrdinalIgnoreCase) >= 0))
+						output.WriteLine(PathOf(go) + (go.activeInHierarchy ? "" : " (inactive)"));
+					break;
+				case "quit": PlayerPrefs.Save(); return false;
+				default: output.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		catch (Exception e)
+		{
+			// As the engine does with an exception thrown by a script's handler: logged, and play goes on.
+			Debug.LogException(e);
 		}
 		return true;
 	}

@@ -39,9 +39,10 @@ namespace UnityEngine
         /// <summary>Registers a scene: the builder creates its objects when the scene is loaded.</summary>
         public static void RegisterScene(int buildIndex, string name, Action build) => registry[buildIndex] = (name, build);
 
-        /// <summary>Drops everything (no messages), resets Time and Input, reloads PlayerPrefs from its file.</summary>
+        /// <summary>Ends what runs as quitting does (OnDisable, OnDestroy), drops everything, resets Time and Input, reloads PlayerPrefs from its file.</summary>
         public static void Reset()
         {
+            DestroyNow(objects.Where(g => !g.destroyed && (object)g._transform._parent == null).ToList());
             foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); agents.Clear(); colliders.Clear(); cameras.Clear();
             coroutines.Clear(); destroyQueue.Clear(); loads.Clear(); touching.Clear(); loaded.Clear();
