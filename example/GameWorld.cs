@@ -137,7 +137,7 @@ public static partial class GameScene
 		float[] F(params float[] v) => v;
 		shop.shopParams = new ShopParams
 		{
-			StartMoney = 1000, AmazonStartMoney = 1000, RewardMoney = 100,
+			StartMoney = 1000, AmazonStartMoney = 500, RewardMoney = 100,
 			TelescopicSprite = Make.Sprite("Telescopic"), StartTelescopicLadders = 0,
 			PricesTelescopicLadders = I(300, 400, 500), PricesUpdateTelescopicLadders = I(100, 150, 200, 250, 300),
 			TelescopicLaddersUploadingSpeeds = F(4, 5, 6, 8, 10), telescopicLaddersUploadingSpeedsImage = Make.Sprite("BoardingSpeed"),
