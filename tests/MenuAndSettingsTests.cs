@@ -31,7 +31,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void PauseSpeedAndHelp()
 	{
-		NewGame();
+		StartGame();
 		Assert.Equal(Menu.Game, MonoSingleton<Analytics>.Instance.CurrentMenu);
 		Do("wait 6");
 		Assert.False(Shown("Canvas/HelpShop"));
@@ -52,7 +52,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void DeveloperConsole()
 	{
-		NewGame();
+		StartGame();
 		Do("console addmoney 250");
 		Assert.Equal("1250", TextOf("Canvas/Money"));
 		Do("console clearprefs", "wait 0.2");
@@ -63,7 +63,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void SoundSettings()
 	{
-		NewGame();
+		StartGame();
 		var sound = Object.FindObjectOfType<SoundManager>();
 		Do("click Canvas/Settings/MusicButton");
 		Assert.Equal(1, PlayerPrefs.GetInt("MusicOff"));
@@ -78,8 +78,8 @@ public class MenuAndSettingsTests : Play
 		sound.Click();
 		Assert.Equal((sound.click, true), (sound.soundSource.clip, sound.soundSource.mute));
 
-		Restart();
-		NewGame();
+		Relaunch();
+		StartGame();
 		Assert.Equal(0.3f, Get<Slider>("Canvas/Settings/MusicSlider").value, 3);
 		Assert.Equal("SoundOff", Get<Image>("Canvas/Settings/SoundButton").sprite.name);
 	}
@@ -87,7 +87,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void Camera()
 	{
-		NewGame();
+		StartGame();
 		var camera = UnityEngine.Camera.main;
 		float size = camera.orthographicSize;
 		Do("key W 1");
@@ -113,7 +113,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void AdReward()
 	{
-		NewGame();
+		StartGame();
 		Do("click Canvas/OpenShop", "click Canvas/Shop/Window/Reward");
 		Assert.Equal("1100", TextOf("Canvas/Money"));
 	}
@@ -121,7 +121,7 @@ public class MenuAndSettingsTests : Play
 	[Fact]
 	public void Analytics()
 	{
-		NewGame();
+		StartGame();
 		Do("click Canvas/OpenShop", "click Canvas/Shop/Window/Tabs/Tower", "console addmoney -1000");
 		Do("click Canvas/Shop/Window/Tower/Content/Slot(Clone)/Upgrade");
 		Assert.Contains("Analytics: NoMoney", Log.ToString());

@@ -33,14 +33,14 @@ public abstract class Play : IDisposable
 	protected static string Do(params string[] commands) => string.Concat(commands.Select(Host.Do));
 
 	/// <summary>Start Game from the menu, and the game scene loaded and running.</summary>
-	protected static void NewGame(int seed = 1)
+	protected static void StartGame(int seed = 1)
 	{
 		UnityEngine.Random.InitState(seed);
 		Do("click Canvas/StartGame", "wait 1");
 	}
 
 	/// <summary>Quits, as the player closing the game, and starts the host again on the same prefs.</summary>
-	protected void Restart()
+	protected void Relaunch()
 	{
 		Do("quit");
 		Host.Start(Prefs);

@@ -70,7 +70,8 @@ namespace AirportTycoon
                 Stars.GetChild(i).GetComponent<Image>().fillAmount = 1;
             }
             float last = 5 * (rating - stars*0.2f);
-            Stars.GetChild(stars).GetComponent<Image>().fillAmount = last;
+            if (stars < Stars.childCount)
+                Stars.GetChild(stars).GetComponent<Image>().fillAmount = last;
         }
 
         // Update is called once per frame
