@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using AirportTycoon;
 using UnityEngine;
@@ -219,9 +218,9 @@ public static partial class GameScene
 			bonusMoney = new Vector2(300 + 150 * l, 500 + 250 * l),
 			passengerBonus = new Vector2(5 + l, 10 + 2 * l),
 			fine = new Vector2(200 + 100 * l, 500 + 200 * l),
-			starsLevel = l / 4,
-			terminalLevel = 1 + l / 5,
-			towerLevel = 1 + l / 6,
+			starsLevel = l / 6,
+			terminalLevel = 1 + l / 6,
+			towerLevel = 1 + l / 8,
 			airplaneCount = new Vector2(2 + l / 3, 4 + l / 2),
 		});
 		cm.contractLiveTime = 10;

@@ -247,8 +247,8 @@ namespace AirportTycoon
 
 			// isArrived limits this to a single plane per period, even though the time check stays
 			// true for the rest of it.
-			if (!isArrived && TimeKeeper.Instance.currentTime.hour >=  arrivalTime.hour
-				&& TimeKeeper.Instance.currentTime.minute >= arrivalTime.minute) {
+			if (!isArrived && TimeKeeper.Instance.currentTime.hour * 60 + TimeKeeper.Instance.currentTime.minute
+				>= arrivalTime.hour * 60 + arrivalTime.minute) {
 				AddAirplane(AirplaneManager.Instance.NewPlane(this));
 				isArrived = true;
 			}

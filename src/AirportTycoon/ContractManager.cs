@@ -441,8 +441,8 @@ namespace AirportTycoon
 
 		public void MoveToApplyed(Contract contract)
 		{
-			sheduleContracts.Remove (contract);
-			applyContracts.Add (contract);
+			if (sheduleContracts.Remove (contract))
+				applyContracts.Add (contract);
 		}
 
 
