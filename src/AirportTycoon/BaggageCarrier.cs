@@ -474,6 +474,7 @@ namespace AirportTycoon
 						{
 							if (stage == Shop.StagesOfLoading.UploadedBuggage)
 							{
+								last = (int)airplane.baggage;
 								StartUploading();
 							}
 						}
