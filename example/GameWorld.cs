@@ -71,6 +71,7 @@ public static partial class GameScene
 			stand.pathIn = 2 * i;
 			stand.pathOut = 2 * i + 1;
 			stand.Circle = Make.Obj("Circle", go);
+			Make.Obj("Sign", go, new Vector3(x, 12, 140)).AddComponent<LookAtMe>();
 			stand.telescopicLadder = Make.Obj("TelescopicLadder", go, new Vector3(x + 10, 0, 165), false);
 			TelescopicGangways.Add(stand.telescopicLadder.AddComponent<TelescopicGangway>());
 			stand.CharacterPoint = RouteEnd(go, new Vector3(x, 0, 185));
