@@ -610,12 +610,12 @@ namespace AirportTycoon
 			// Offsets up to 10 slots are tried in each direction. When both directions fit at the
 			// same distance, the earlier one wins because the later check overwrites finaltest.
 			while (!test && testnumber <= 10) {
-				if(CanPut(start - magnitude + testnumber , start - magnitude + timeCount -1 + testnumber, positionString)) {
+				if(CanPut(start - magnitude + testnumber , start - magnitude + timeCount + testnumber, positionString)) {
 					test = true;
 					finaltest = testnumber;
 				}
 				
-				if(CanPut(start - magnitude - testnumber , start - magnitude + timeCount - 1 - testnumber, positionString)) {
+				if(CanPut(start - magnitude - testnumber , start - magnitude + timeCount - testnumber, positionString)) {
 					test = true;
 					finaltest = -testnumber;
 
