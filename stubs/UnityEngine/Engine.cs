@@ -20,7 +20,6 @@ namespace UnityEngine
         static readonly Dictionary<int, (string name, Action build)> registry = new Dictionary<int, (string, Action)>();
         internal static readonly List<SceneData> loaded = new List<SceneData>();
         internal static SceneData active;
-        static readonly SceneData ddol = new SceneData { handle = -1, buildIndex = -1, name = "DontDestroyOnLoad" };
         static SceneData building;
         static int nextHandle = 1;
         static readonly List<GameObject> objects = new List<GameObject>();
@@ -70,11 +69,11 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Root objects of the loaded scenes (scene order, then creation order), then DontDestroyOnLoad ones.</summary>
+        /// <summary>Root objects of the loaded scenes (scene order, then creation order).</summary>
         public static List<GameObject> Roots()
         {
             var list = new List<GameObject>();
-            foreach (var s in loaded.Append(ddol)) list.AddRange(RootsOf(s));
+            foreach (var s in loaded) list.AddRange(RootsOf(s));
             return list;
         }
 
@@ -112,12 +111,6 @@ namespace UnityEngine
                 if (t == typeof(GameObject)) { yield return go; continue; }
                 foreach (var c in go.components) if (!c.destroyed && t.IsInstanceOfType(c)) yield return c;
             }
-        }
-
-        internal static void DontDestroyOnLoad(Object target)
-        {
-            var go = target as GameObject ?? (target as Component)?._go;
-            if ((object)go != null) go._transform.root.gameObject.sceneData = ddol;
         }
 
         // ------------------------------------------------------------------ messages and lifecycle
@@ -530,7 +523,7 @@ namespace UnityEngine
             {
                 if (mode == LoadSceneMode.Single)
                 {
-                    DestroyNow(objects.Where(g => !g.destroyed && (object)g._transform._parent == null && g.sceneData != ddol).ToList());
+                    DestroyNow(objects.Where(g => !g.destroyed && (object)g._transform._parent == null).ToList());
                     loaded.Clear();
                     active = null;
                 }

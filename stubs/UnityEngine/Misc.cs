@@ -10,15 +10,11 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double t, ut;
-        public static float time => (float)t;
+        static double t;
         public static double timeAsDouble => t;
-        public static float unscaledTime => (float)ut;
-        public static float realtimeSinceStartup => (float)ut;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         internal static void Advance(float seconds)
         {
@@ -26,76 +22,51 @@ namespace UnityEngine
             unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
             t += deltaTime;
-            ut += seconds;
         }
-        internal static void ResetClock() { t = ut = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f; frameCount = 0; }
+        internal static void ResetClock() { t = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1f; frameCount = 0; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Equals = 61, BackQuote = 96,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-        KeypadMinus = 269, KeypadPlus = 270, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1, Mouse2
+        S = 115, W = 119
     }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     /// <summary>Input state, set by the host from its commands.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static Touch[] _touches = new Touch[0];
         public static Vector3 mousePosition { get; set; }
-        /// <summary>Host: left button held / pressed this frame / released this frame (the last two clear at the end of a step).</summary>
-        public static bool mouseButton { get; set; }
-        public static bool mouseButtonDown { get; set; }
+        /// <summary>Host: the left button released this frame (cleared at the end of a step).</summary>
         public static bool mouseButtonUp { get; set; }
         public static Touch[] touches { get => _touches; set => _touches = value ?? new Touch[0]; }
         public static int touchCount => _touches.Length;
-        public static Touch GetTouch(int index) => _touches[index];
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => button == 0 && mouseButton;
-        public static bool GetMouseButtonDown(int button) => button == 0 && mouseButtonDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseButtonUp;
         /// <summary>Host: presses or releases a key.</summary>
         public static void SetKey(KeyCode key, bool isDown)
         {
-            if (isDown && held.Add(key)) down.Add(key);
-            else if (!isDown && held.Remove(key)) up.Add(key);
+            if (isDown) held.Add(key);
+            else held.Remove(key);
         }
-        internal static void EndFrame() { down.Clear(); up.Clear(); mouseButtonDown = mouseButtonUp = false; }
+        internal static void EndFrame() { mouseButtonUp = false; }
         internal static void ResetState()
         {
             held.Clear(); EndFrame();
-            mousePosition = Vector3.zero; mouseButton = false; _touches = new Touch[0];
+            mousePosition = Vector3.zero; _touches = new Touch[0];
         }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message == null ? "Null" : message.ToString());
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => Log(message);
-        public static void LogWarning(object message, Object context) => Log(message);
         public static void LogError(object message) => Log(message);
-        public static void LogError(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogException(Exception exception) => Console.Out.WriteLine(exception.ToString());
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 
     /// <summary>
@@ -195,15 +166,11 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     // ---------------------------------------------------------------- assets
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
@@ -212,29 +179,24 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         /// <summary>Stand-in only: a plain material with no shader.</summary>
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
         public Material(Material source)
         {
             shader = source.shader; color = source.color; name = source.name;
             foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
         }
         public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out var v) ? v : 0f;
     }
 
     /// <summary>A named picture; nothing is drawn.</summary>
     public class Sprite : Object
     {
         public Sprite() { }
-        public Sprite(string name) { this.name = name; }
     }
 
     /// <summary>A named sound; nothing is played.</summary>
     public class AudioClip : Object
     {
-        public float length { get; set; }
         public AudioClip() { }
-        public AudioClip(string name) { this.name = name; }
     }
 
     public static class RenderSettings
@@ -247,8 +209,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
 
         /// <summary>The enabled camera tagged "MainCamera" on an active object.</summary>
         public static Camera main
@@ -275,7 +235,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public class Canvas : Behaviour { }
@@ -283,12 +242,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] _materials = new Material[0];
-        public bool enabled = true;
         /// <summary>Get returns a copy of the array; set stores a copy.</summary>
         public Material[] materials { get => (Material[])_materials.Clone(); set => _materials = (Material[])(value ?? new Material[0]).Clone(); }
-        public Material[] sharedMaterials { get => materials; set => materials = value; }
-        public Material material { get => _materials.Length > 0 ? _materials[0] : null; set { if (_materials.Length == 0) _materials = new Material[1]; _materials[0] = value; } }
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -296,7 +251,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         float _duration = 5f;
-        bool playing;
         public struct MainModule
         {
             readonly ParticleSystem ps;
@@ -304,9 +258,6 @@ namespace UnityEngine
             public float duration { get => ps._duration; set => ps._duration = value; }
         }
         public MainModule main => new MainModule(this);
-        public bool isPlaying => playing;
-        public void Play() => playing = true;
-        public void Stop() => playing = false;
     }
 
     public class AudioSource : Behaviour
@@ -319,7 +270,6 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public void Play() => playing = true;
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip c) { }
     }
 
     /// <summary>
@@ -357,7 +307,7 @@ namespace UnityEngine
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public class NavMeshPath
     {
@@ -365,7 +315,6 @@ namespace UnityEngine.AI
         Vector3[] _corners = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
         public Vector3[] corners { get => (Vector3[])_corners.Clone(); internal set => _corners = value; }
-        public void ClearCorners() { _corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     /// <summary>
@@ -384,8 +333,6 @@ namespace UnityEngine.AI
         public bool hasPath => enabled && moving;
         public bool pathPending => false;
         public NavMeshPath path { get => _path; set => SetPath(value); }
-        public Vector3 destination { get => dest; set => SetDestination(value); }
-        public float remainingDistance => moving ? Vector3.Distance(transform.position, dest) : 0f;
 
         bool Usable(string what)
         {
@@ -420,8 +367,5 @@ namespace UnityEngine.AI
         internal override void OnEnabledChanged() { if (!enabled) ResetPath(); }
     }
 
-    public class NavMeshObstacle : Behaviour
-    {
-        public bool carving;
-    }
+    public class NavMeshObstacle : Behaviour { }
 }

@@ -13,7 +13,6 @@ public class iTween : MonoBehaviour
         linear,
         easeInSine,
         easeOutSine,
-        easeInOutSine,
     }
 
     class Move
@@ -190,7 +189,6 @@ public class iTween : MonoBehaviour
         {
             case EaseType.easeInSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
             case EaseType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
-            case EaseType.easeInOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2f;
             default: return t;
         }
     }
