@@ -91,7 +91,9 @@ public class ContractTests : Play
 
 		Drag(c, Nowhere);
 		Assert.Equal(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(c).gameObject));
-		Assert.Contains(c, Contracts.applyContracts);
+		Drag(c, Slot(30, 3), OverList);
+		Assert.Equal(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(c).gameObject));
+		Assert.Single(Contracts.applyContracts, c);
 
 		// Held near the right edge the timetable scrolls; hours outside evening and night are greyed.
 		Do("press " + Host.PathOf(Card(c).gameObject), Slot(94, 1), "wait 1");
@@ -109,6 +111,11 @@ public class ContractTests : Play
 		Assert.Equal(GameScene.TimetableLeft + 4 * GameScene.SlotW, corners[0].x, 1);
 		Assert.Equal(GameScene.TimetableTop - 1.5f * GameScene.RowH, block.transform.position.y, 1);
 		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 1].contractView == block));
+
+		// Moved on the timetable, it is booked at its new place once.
+		Drag(c, Slot(20, 2));
+		Assert.NotEqual((1, 0), HourMinute(c.arrivalTime));
+		Assert.Single(Contracts.sheduleContracts, c);
 
 		// Taken from the timetable and let go over the contracts list, it goes back to the applied list.
 		Drag(c, Slot(30, 3), OverList);

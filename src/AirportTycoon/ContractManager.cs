@@ -434,8 +434,8 @@ namespace AirportTycoon
 
 		public void MoveToSchedule(Contract contract)
 		{
-			// The Add happens even if the contract was not in the source list.
-			sheduleContracts.Add (contract);
+			if (!sheduleContracts.Contains (contract))
+				sheduleContracts.Add (contract);
 			applyContracts.Remove (contract);
 		}
 
