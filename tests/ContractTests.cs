@@ -26,11 +26,6 @@ public class ContractTests : Play
 
 	const string Nowhere = "mouse 960 700", OverList = "mouse 700 400";
 
-	/// <summary>The contract's card the player sees: in the applied list or its block on the timetable.</summary>
-	static ApplyContractView Card(Contract c) => Host.All().Where(g => g.activeInHierarchy)
-		.Select(g => g.GetComponent<ApplyContractView>())
-		.Single(v => v != null && v.contract == c && v.transform.parent.GetComponent<ApplyContractView>() == null);
-
 	/// <summary>Presses the contract's card, moves the pointer through the given moves and lets go.</summary>
 	static void Drag(Contract c, params string[] moves) =>
 		Do(new[] { "press " + Host.PathOf(Card(c).gameObject) }.Concat(moves).Append("release").Append("wait 0.1").ToArray());

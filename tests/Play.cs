@@ -49,5 +49,9 @@ public abstract class Play : IDisposable
 	protected static GameObject Find(string path) => Host.Find(path);
 	protected static T Get<T>(string path) where T : Component => Host.Get<T>(path);
 	protected static string TextOf(string path) => Get<Text>(path).text;
+	/// <summary>The contract's card the player sees, in the applied list or its block on the timetable; null when it has none.</summary>
+	protected static AirportTycoon.ApplyContractView Card(AirportTycoon.Contract c) => Host.All().Where(g => g.activeInHierarchy)
+		.Select(g => g.GetComponent<AirportTycoon.ApplyContractView>())
+		.SingleOrDefault(v => v != null && v.contract == c && v.transform.parent.GetComponent<AirportTycoon.ApplyContractView>() == null);
 	protected static bool Shown(string path) => Find(path) != null && Find(path).activeInHierarchy;
 }

@@ -13,10 +13,6 @@ public class SaveTests : Play
 	static string[][] Lists => new[] { Contracts.notApplyContracts, Contracts.applyContracts, Contracts.sheduleContracts, Contracts.deleteContracts }
 		.Select(l => l.Select(c => c.codename).ToArray()).ToArray();
 
-	/// <summary>The contract's card in the applied list or its block on the timetable.</summary>
-	static ApplyContractView Card(Contract c) => Host.All().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<ApplyContractView>())
-		.SingleOrDefault(v => v != null && v.contract == c && v.transform.parent.GetComponent<ApplyContractView>() == null);
-
 	/// <summary>Opens the contracts window and clicks the contract's card there.</summary>
 	internal static void Pick(Contract c) =>
 		Do("click Canvas/OpenContracts", "click " + Host.PathOf(Host.All().First(g => g.GetComponent<ContractView>()?.contract == c)));
