@@ -228,10 +228,11 @@ public static partial class GameScene
 		cm.disabledColor = Color.gray;
 		cm.planePoint = Make.Obj("ContractPlanePoint", World, V(200, -1000, 0)).transform;
 
-		// The contracts window: shown at the start so the timetable is measured, then hidden.
+		// The contracts window: shown at the start so the timetable is measured, then hidden;
+		// opened, it shows the first contract (or no panel when there is none).
 		float cx = W / 2, ly = 550;
 		var win = cm.scheduleMain = Make.Image(Canvas, "Contracts", cx, 310, 1100, 580, Make.Sprite("Window"), true).gameObject;
-		Make.Button(Canvas, "OpenContracts", cx, H - 90, () => win.SetActive(true), 160);
+		Make.Button(Canvas, "OpenContracts", cx, H - 90, () => { win.SetActive(true); cm.SetFirstContractViev(); }, 160);
 		Make.Button(win, "Close", cx + 520, 580, () => win.SetActive(false), 50, 30);
 		ForClose.Add(win);
 

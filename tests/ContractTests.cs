@@ -84,8 +84,10 @@ public class ContractTests : Play
 		Assert.Equal(new[] { TimeOfDay.evening, TimeOfDay.night }, c.timeOfDay);
 		Assert.Equal(17, c.timeCount);
 
-		Drag(c, Nowhere);
+		// Let go off the timetable, even after passing over it, it goes back, and the timetable scrolls again.
+		Drag(c, Slot(30, 3), Nowhere);
 		Assert.Equal(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(c).gameObject));
+		Assert.True(Contracts.sheduleRect.enabled);
 		Drag(c, Slot(30, 3), OverList);
 		Assert.Equal(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(c).gameObject));
 		Assert.Single(Contracts.applyContracts, c);
@@ -106,6 +108,9 @@ public class ContractTests : Play
 		Assert.Equal(GameScene.TimetableLeft + 4 * GameScene.SlotW, corners[0].x, 1);
 		Assert.Equal(GameScene.TimetableTop - 1.5f * GameScene.RowH, block.transform.position.y, 1);
 		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 1].contractView == block));
+		Drag(c, Slot(30, 3), Nowhere);
+		Assert.Equal((1, 0), HourMinute(c.arrivalTime));
+		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 1].contractView == Card(c)));
 
 		// Moved on the timetable, it is booked at its new place once.
 		Drag(c, Slot(20, 2));
@@ -123,33 +128,29 @@ public class ContractTests : Play
 	[Fact]
 	public void ScheduledContractSendsItsPlane()
 	{
-		StartGame(17);
-		var c = Accept(1);
-		Drag(c, Slot(94, 1));
-		Assert.Equal((21, 30), HourMinute(c.arrivalTime));
-		int Sent() => Host.Texts().Count(t => t.name == "Codename" && t.text == c.codename && t.transform.parent.name == "PlaneCard(Clone)");
+		StartGame(19);
+		var first = Contracts.sheduleContracts.Single();
+		var early = Accept(1);
+		var evening = Accept(4);
+		Drag(early, Slot(12, 1));
+		Drag(evening, Slot(93, 2));
+		Assert.Equal(((1, 0), (21, 30)), (HourMinute(early.arrivalTime), HourMinute(evening.arrivalTime)));
+		int Sent(Contract c) => Host.Texts().Count(t => t.name == "Codename" && t.text == c.codename && t.transform.parent.name == "PlaneCard(Clone)");
 		var clock = TimeKeeper.Instance.currentTime;
+		void At(int day, int hour, int minute, float wait) { clock.second = ((day * 24 + hour) * 60 + minute) * 60; Do(FormattableString.Invariant($"wait {wait}")); }
 
-		// Evening begins at 21:00: allowed, but the booked 21:30 has not come.
-		clock.hour = 20;
-		clock.minute = 58;
-		Do("wait 4");
-		Assert.Equal(0, Sent());
-		clock.minute = 28;
+		// Booked at 01:00 at 06:01, it waits for 01:00; each comes at its booked minute, once a day.
+		Assert.Equal((1, 0, 0), (Sent(first), Sent(early), Sent(evening)));
+		At(0, 21, 29, 0.5f);
+		Assert.Equal(0, Sent(evening));
 		Do("wait 1");
-		Assert.Equal(0, Sent());
-		Do("wait 2");
-		Assert.Equal(1, Sent());
-		clock.hour = 23;
-		Do("wait 1");
-		Assert.Equal(1, Sent());
-
-		// Out of its times of day (morning), then the next evening: one more plane.
-		clock.hour = 7;
-		Do("wait 1");
-		clock.hour = 22;
-		Do("wait 1");
-		Assert.Equal(2, Sent());
+		Assert.Equal(1, Sent(evening));
+		At(0, 23, 0, 1);
+		At(1, 0, 59, 1.5f);
+		Assert.Equal((1, 1), (Sent(early), Sent(evening)));
+		At(1, 5, 59, 1.5f);
+		At(1, 21, 29, 1.5f);
+		Assert.Equal((2, 1, 2), (Sent(first), Sent(early), Sent(evening)));
 	}
 
 	[Fact]
@@ -164,6 +165,7 @@ public class ContractTests : Play
 		Assert.Equal("200", TextOf("Canvas/Money"));
 		Assert.DoesNotContain(c, Contracts.allContracts);
 		Assert.Null(Find(List + "Applied/AppliedCard(Clone)"));
+		Assert.Equal(Contracts.allContracts[0].codename, TextOf(Current + "Codename"));
 		Assert.DoesNotContain(Host.Texts(), t => t.text == c.codename && Host.PathOf(t.gameObject).StartsWith(List));
 
 		var d = Accept(1);
@@ -190,6 +192,7 @@ public class ContractTests : Play
 
 		var kept = Accept(2);
 		var offers = Contracts.notApplyContracts.ToList();
+		Do("click " + Offer(1));
 		float live = Contracts.contractLiveTime * 60;
 		Do("click Canvas/Controls/Speed4", FormattableString.Invariant($"wait {(live - 10) / 4}"));
 		Assert.Equal(offers, Contracts.notApplyContracts);
@@ -197,6 +200,32 @@ public class ContractTests : Play
 		Assert.Empty(Contracts.notApplyContracts);
 		Assert.DoesNotContain(Host.Texts(), t => offers.Any(o => o.codename == t.text));
 		Assert.Contains(kept, Contracts.applyContracts);
+		Assert.False(Shown(Current + "Accept"));
+		Assert.Equal(Contracts.allContracts[0].codename, TextOf(Current + "Codename"));
+	}
+
+	[Fact]
+	public void FirstAndRestoredBlocksHoldTheirSlots()
+	{
+		StartGame(19);
+		var c = Accept(1);
+		// Let go at 05:45 on the first contract's row, it ends where the first block (06:00 to 10:15) begins.
+		Drag(c, Slot(23, 0));
+		Assert.Equal((2, 0), HourMinute(c.arrivalTime));
+
+		Do("click Canvas/Controls/Menu", "wait 0.5");
+		Relaunch();
+		StartGame();
+		Do("click Canvas/OpenContracts");
+		var first = Contracts.sheduleContracts.Single(k => k.arrivalTime.hour == 6);
+		Assert.Equal(Enumerable.Range(24, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 0].contractView == Card(first)));
+		// The restored block moves over its own slots.
+		Drag(first, Slot(34, 0));
+		Assert.Equal((6, 30), HourMinute(first.arrivalTime));
+		SaveTests.Pick(Contracts.notApplyContracts[0]);
+		Do("click " + Current + "Accept");
+		Drag(Contracts.currentContract, Slot(50, 0));
+		Assert.Equal((10, 45), HourMinute(Contracts.currentContract.arrivalTime));
 	}
 
 	[Fact]

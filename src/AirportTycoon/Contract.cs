@@ -238,17 +238,16 @@ namespace AirportTycoon
 				DublicateUpdate ();
 			}
 
-			// Outside this contract's allowed times of day the arrived flag is cleared, so the
-			// plane can be sent again on the next matching period.
-			if(!TimeContains(TimeKeeper.Instance.currentTime.GetTimeOfDay())) {
+			// Outside the booked minute the arrived flag is cleared, so the plane is sent again
+			// when the clock reaches the booked time the next day.
+			if(!TimeKeeper.Instance.currentTime.Equals(arrivalTime)) {
 				isArrived = false;
 				return;
 			}
 
-			// isArrived limits this to a single plane per period, even though the time check stays
-			// true for the rest of it.
-			if (!isArrived && TimeKeeper.Instance.currentTime.hour * 60 + TimeKeeper.Instance.currentTime.minute
-				>= arrivalTime.hour * 60 + arrivalTime.minute) {
+			// isArrived limits this to a single plane per day, even though the time check stays
+			// true for the whole booked minute.
+			if (!isArrived) {
 				AddAirplane(AirplaneManager.Instance.NewPlane(this));
 				isArrived = true;
 			}
@@ -332,8 +331,11 @@ namespace AirportTycoon
 			oldMousePosition = dublicateContractView.gameObject.transform.position;
 
 			// Dropping is handled here because the copy has raycasts disabled, so the drop is seen
-			// only through the mouse button.
+			// only through the mouse button. Let go outside the timetable, and not over the
+			// contracts list, the last slot hovered no longer counts and the card goes back.
 			if (Input.GetMouseButtonUp (0)) {
+				if (!isCanMove && !ContractManager.Instance.isContracts)
+					ContractManager.Instance.currentPoint = null;
 				PutContractView ();
 			}
 		}
@@ -563,8 +565,9 @@ namespace AirportTycoon
 			dublicateContractView = null;
 
 			// The old card is replaced by the placed copy, which becomes both the active and the
-			// applied view.
-			Destroy(applyContractView.gameObject);
+			// applied view. A block built in place (first contract, load) is already both.
+			if (applyContractView != activeContractView)
+				Destroy(applyContractView.gameObject);
 
 			applyContractView = activeContractView;
 			applyContractView.contract = this;
@@ -583,6 +586,7 @@ namespace AirportTycoon
 			if (ContractManager.Instance.currentPoint == null) {
 				applyContractView.gameObject.SetActive(true);
 				Destroy(dublicateContractView.gameObject);
+				ContractManager.Instance.sheduleRect.enabled = true;
 				return;
 			}
 
@@ -901,6 +905,8 @@ namespace AirportTycoon
 				applyContractView.GetComponent<Image> ().raycastTarget = true;
 
 				applyContractView.gameObject.SetActive (true);
+				dublicateContractView = applyContractView;
+				PutToSchedule ();
 			} else if (ContractManager.Instance.deleteContracts.Contains (this)) {
 				if (contractView != null)
 					Destroy (contractView.gameObject);
@@ -958,6 +964,8 @@ namespace AirportTycoon
 			applyContractView.GetComponent<Image> ().raycastTarget = true;
 
 			applyContractView.gameObject.SetActive (true);
+			dublicateContractView = applyContractView;
+			PutToSchedule ();
 
 			AddAirplane (AirplaneManager.Instance.NewPlane (this));
 			isArrived = true;

@@ -586,6 +586,9 @@ namespace AirportTycoon
 			allContracts.Remove (contract);
 			sheduleContracts.Remove (contract);
 			deleteContracts.Add (contract);
+			// The panel must not keep a removed contract live.
+			if (contract == currentContract)
+				SetFirstContractViev ();
 
 		}
 
