@@ -239,11 +239,20 @@ public class FlightTests : Play
 		float money = Money, waiting = Terminal.Instance.Passengers;
 		Send("UploadedPassengers", "Telescopic");
 		Assert.InRange(Terminal.Instance.Passengers, waiting - 40, waiting - 39);
+		Do("wait 0.05");
+		Assert.False(Shown(Handling + "UploadedPassengers/Button"));
 		Until(() => plane.uploadedPassengers);
 		Assert.Equal("40/40", TextOf(Info + "People"));
 		Assert.Equal(money + 40, Money, 1);
 		Assert.InRange(plane.reservedPassengers, -0.81f, 0);
 		Assert.True(Shown(Done("UploadedPassengers")));
+
+		// The ladder's next boarding from empty, as for the next plane at this stand, pays 40 again.
+		(plane.people, plane.uploadedPassengers, money) = (0, false, Money);
+		Do("wait 0.05");
+		Send("UploadedPassengers", "Telescopic");
+		Until(() => plane.uploadedPassengers);
+		Assert.Equal(money + 40, Money, 1);
 	}
 
 	[Fact]

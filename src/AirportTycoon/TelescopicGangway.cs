@@ -85,7 +85,7 @@ namespace AirportTycoon
                 ParamUpdate();
                 if (this.airplane == AirplaneManager.Instance.currentAirplane)
                 {
-                    AirplaneManager.Instance.droppedPassengers.SetInteractable(false);
+                    AirplaneManager.Instance.uploadedPassengers.SetInteractable(false);
                 }
             }
         }
@@ -111,6 +111,7 @@ namespace AirportTycoon
         public override void StartUploading()
         {
             airplane = AirplaneManager.Instance.currentAirplane;
+            last = (int)airplane.people;
             base.StartUploading();
         }
         void OnUnloadingEnd()
