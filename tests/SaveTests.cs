@@ -187,11 +187,14 @@ public class SaveTests : Play
 		Serve("UploadedPassengers", "Gangways");
 		Do("wait 14");
 		int Waiting() => int.Parse(TextOf("Canvas/Terminal/Passengers").Split('/')[0]);
-		var (shown, reserved, boarded) = (Waiting(), Plane.reservedPassengers, Plane.people);
-		Assert.True(reserved > 0 && boarded > 0);
+		var (shown, reserved, boarded, money) = (Waiting(), Plane.reservedPassengers, Plane.people, Shop.Instance.money);
+		Assert.True(reserved > 0 && boarded > 0 && reserved + boarded < 40);
 		SaveAndRestart();
 
-		Assert.InRange(Waiting(), shown - 4, shown + 4);
-		Assert.InRange(Plane.reservedPassengers, reserved - 4, reserved - 2);
+		// Walkers are not kept: the seats not yet filled are reserved again, and boarding completes, each paid once.
+		Assert.InRange(Waiting(), shown, 100);
+		Assert.InRange(Plane.reservedPassengers, 40 - boarded - 4, 40 - boarded - 2);
+		Do("wait 40");
+		Assert.Equal((40f, true, money + 40 - boarded), (Plane.people, Plane.uploadedPassengers, Shop.Instance.money));
 	}
 }

@@ -319,6 +319,8 @@ namespace AirportTycoon
             last = SampleCoder.Convert.StringToInt(stored[11]);
             uploadingPeople = SampleCoder.Convert.StringToInt(stored[12]);
             time = SampleCoder.Convert.StringToFloat(stored[13]);
+            // Walkers are not saved, so the seats not yet filled are reserved again.
+            if (isUploading) { airplane.reservedPassengers = airplane.peopleMax - airplane.people; }
         }
 
         protected override void RestoreSubjects(List<int>[] records)
