@@ -163,6 +163,7 @@ public class SaveTests : Play
 		var (fuel, baggage, people) = (All<FuelTruck>()[0].Fuel, All<BaggageCarrier>()[0].baggage, Plane.people);
 		Assert.True(fuel < 240 && baggage > 0 && people > 10);
 		SaveAndRestart();
+		Assert.All(new[] { "Baggage", "Passenger" }, i => Assert.Equal(Color.yellow, Get<UnityEngine.UI.Image>("Canvas/Planes/PlaneCard(Clone)/" + i + "Icon").color));
 
 		Assert.All(vehicles.Zip(All<Auto>()), v =>
 		{

@@ -91,10 +91,10 @@ namespace AirportTycoon
             stage = (Shop.StagesOfLoading)SampleCoder.Convert.StringToInt(stored[2]);
             isUnloading = SampleCoder.Convert.StringToBool(stored[3]);
             isUploading = SampleCoder.Convert.StringToBool(stored[4]);
-            // Servicing resumes only when both flags are set. Restoring the airplane here writes
+            // Servicing resumes when either flag is set. Restoring the airplane here writes
             // _airplane directly, which skips the setter and so skips SetTarget and the stage
             // capture.
-            if (isUnloading && isUploading) { StartServiced(airplane); }
+            if (isUnloading || isUploading) { StartServiced(airplane); }
         }
         protected override void RestoreSubjects(List<int>[] records)
         {
