@@ -87,16 +87,18 @@ public class GameStartTests : Play
 		Do("click Canvas/OpenShop", "click Canvas/Shop/Window/Tabs/Gangways");
 		Assert.True(Shown("Canvas/Shop/Window/Gangways"));
 		Assert.False(Shown("Canvas/Shop/Window/Telescopic"));
-		Assert.Equal("200", TextOf(gangways + "Slot(Clone)[1]/Buy/Price"));
+		Assert.Equal("400", TextOf(gangways + "Slot(Clone)[3]/Buy/Price"));
 		Assert.True(Shown(gangways + "Slot(Clone)[0]/Stars"));
 
-		Do("click " + gangways + "Slot(Clone)[1]/Buy", "wait 0.1");
-		Assert.Equal("800", TextOf("Canvas/Money"));
+		// Slot 4 bought before slots 2 and 3: its gangway is at its own back point and level.
+		Do("click " + gangways + "Slot(Clone)[3]/Buy", "wait 0.1");
+		Assert.Equal("600", TextOf("Canvas/Money"));
 		Assert.Equal(2, Object.FindObjectsOfType<AutoGangway>().Length);
-		Assert.Equal("100", TextOf(gangways + "Slot(Clone)[1]/Upgrade/Price"));
-		Do("click " + gangways + "Slot(Clone)[1]/Upgrade");
-		Assert.Equal(2, GameScene.ItemManagers[0].allItems[1].Level);
-		Assert.Equal("700", TextOf("Canvas/Money"));
+		Assert.Equal("100", TextOf(gangways + "Slot(Clone)[3]/Upgrade/Price"));
+		Do("click " + gangways + "Slot(Clone)[3]/Upgrade");
+		static void Fourth() => Assert.Equal((2, Find("World/Gangways/Back4").transform.position), (GameScene.ItemManagers[0].allItems[3].Level, GameScene.ItemManagers[0].allItems[3].transform.position));
+		Fourth();
+		Assert.Equal("500", TextOf("Canvas/Money"));
 
 		Do("click Canvas/Shop/Window/Tabs/Telescopic", "click Canvas/Shop/Window/Telescopic/Content/Slot(Clone)[0]/Buy", "wait 0.1");
 		Assert.True(Shown("World/Stands/Stand1/TelescopicLadder"));
@@ -116,6 +118,7 @@ public class GameStartTests : Play
 		Relaunch();
 		Play.StartGame();
 		Assert.Equal(2, Object.FindObjectsOfType<AutoGangway>().Length);
+		Fourth();
 		Assert.Equal(5, AirportTycoon.Terminal.Instance.Level);
 		Assert.True(Shown("World/Stands/Stand1/TelescopicLadder"));
 	}

@@ -28,8 +28,7 @@ namespace AirportTycoon
         void Start()
         {
 
-            // Spawns one random prefab for each bought slot. Spawned items fill child indexes in
-            // order, so a gap in bought slots shifts later items to earlier back points.
+            // Spawns one random prefab for each bought slot, at that slot's back point.
             for (int i = 0; i < MaxItem; i++)
             {
                 if (Shop.Instance.isBuy(Number, i))
@@ -64,13 +63,16 @@ namespace AirportTycoon
         /// <returns></returns>
         public AirplaneItem NewItem2(int NumberGangway)
         {
+            // The slot is the first bought one that has no item yet; allItems is indexed by slot,
+            // with null at the slots not bought.
+            int index = 0;
+            while (index < MaxItem && (index < allItems.Count && allItems[index] != null || !Shop.Instance.isBuy(Number, index)))
+                index++;
             //1) Проверяем можем ли создать предмет
-            if (allItems.Count < MaxItem)
+            if (index < MaxItem)
             {
-                // The next free slot is the count of items. This slot selects both the child back
-                // point and the level lookup, so a child transform must exist for each slot up to
-                // MaxItem.
-                int index = allItems.Count;
+                // This slot selects both the child back point and the level lookup, so a child
+                // transform must exist for each slot up to MaxItem.
 
                 //3) Берем трансформ бэка у нужного порядкового индекса
                 Transform backPoint = this.transform.GetChild(index);
@@ -85,7 +87,9 @@ namespace AirportTycoon
                 auto.Level = Shop.Instance.getItemLevel(Number,index);
 
                 //Возвращаем созданное
-                allItems.Add((AirplaneItem)auto);
+                while (allItems.Count <= index)
+                    allItems.Add(null);
+                allItems[index] = (AirplaneItem)auto;
                 // The cast assumes every prefab's Auto component is an AirplaneItem. Otherwise it
                 // throws.
                 return (AirplaneItem)auto;
@@ -117,20 +121,20 @@ namespace AirportTycoon
 
         protected override List<PreservableObject>[] PreservedSubjects()
         {
-            // One list of subjects, in the same order as allItems. RestoreSubjects relies on that
+            // One list of subjects, the bought items in slot order. RestoreSubjects relies on that
             // order.
             return new List<PreservableObject>[]{
-                allItems.Select((AirplaneItem w) => { return w as PreservableObject; }).ToList()
+                allItems.Where(w => w != null).Select((AirplaneItem w) => { return w as PreservableObject; }).ToList()
         };
         }
 
         protected override void RestoreSubjects(List<int>[] records)
         {
-            // Loads saved records into items that already exist by index. This requires Start to
-            // have spawned at least as many items as were saved.
+            // Loads saved records into the items that already exist, in slot order. This requires
+            // Start to have spawned at least as many items as were saved.
             for (int i = 0; i < records[0].Count; i++)
             {
-                SampleSaveManager.LoadSubject(records[0][i], allItems[i]);
+                SampleSaveManager.LoadSubject(records[0][i], allItems.Where(w => w != null).ElementAt(i));
             }
         }
     }
