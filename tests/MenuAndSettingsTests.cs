@@ -77,10 +77,12 @@ public class MenuAndSettingsTests : Play
 		Assert.True(sound.sceneMusicSource.isPlaying);
 		sound.Click();
 		Assert.Equal((sound.click, true), (sound.soundSource.clip, sound.soundSource.mute));
+		Do("click Canvas/Settings/MusicButton");
 
 		Relaunch();
 		StartGame();
 		Assert.Equal(0.3f, Get<Slider>("Canvas/Settings/MusicSlider").value, 3);
+		Assert.Equal("MusicOff", Get<Image>("Canvas/Settings/MusicButton").sprite.name);
 		Assert.Equal("SoundOff", Get<Image>("Canvas/Settings/SoundButton").sprite.name);
 	}
 

@@ -242,7 +242,7 @@ namespace AirportTycoon
         /// </summary>
         void Start()
         {
-            musicSlider.value = musicVolume;
+            musicSlider.SetValueWithoutNotify(musicVolume);
             if (musicOff)
             {
                 MusicButton.sprite = MusicOff;
@@ -250,7 +250,7 @@ namespace AirportTycoon
             else { MusicButton.sprite = MusicOn; }
 
 
-            soundSlider.value = soundVolume;
+            soundSlider.SetValueWithoutNotify(soundVolume);
             if (soundOff)
             {
                 SoundButton.sprite = SoundOff;

@@ -126,14 +126,17 @@ namespace UnityEngine.UI
         public float value
         {
             get => _value;
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
-                if (v == _value) return;
-                _value = v;
-                onValueChanged.Invoke(v);
-            }
+            set => Set(value, true);
+        }
+        /// <summary>As value, without running onValueChanged.</summary>
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+        void Set(float input, bool notify)
+        {
+            float v = Mathf.Clamp(input, minValue, maxValue);
+            if (wholeNumbers) v = Mathf.Round(v);
+            if (v == _value) return;
+            _value = v;
+            if (notify) onValueChanged.Invoke(v);
         }
     }
 
