@@ -63,6 +63,7 @@ public static partial class GameScene
 		clock.rotationNight.eulerAngles = new Vector3(-30, 0, 0);
 		clock.timeLineParent = (RectTransform)Make.UI("TimeLine", top, W / 2, H - 35, 960, 6).transform;
 		clock.timeLine = (RectTransform)Make.Image(clock.timeLineParent.gameObject, "Marker", W / 2 - 480, H - 35, 4, 10).transform;
+		clock.timeLine.anchorMin = clock.timeLine.anchorMax = new Vector2(0, 0.5f); // TimeKeeper places it from the bar's left end
 
 		UI = Make.Obj("UIManager", Canvas).AddComponent<UIManager>();
 		var controls = Make.UI("Controls", Canvas, 70, H / 2, 120, 400);

@@ -39,7 +39,7 @@ public class GameStartTests : Play
 		var clock = TimeKeeper.Instance;
 		Do("wait 59");
 		Assert.Equal("07:00 A.M.", TextOf("Canvas/Top/Clock"));
-		Assert.Equal(clock.timeLineParent.rect.width * 420 / 1440, clock.timeLine.anchoredPosition.x, 1);
+		Assert.Equal(480 + 960 * 420 / 1440f, clock.timeLine.position.x, 1);
 		Assert.Same(clock.dayEveningMaterial, RenderSettings.skybox);
 		Assert.Equal(Color.Lerp(clock.eveningColor, clock.dayColor, 1 / 3f), clock.dirLight.color);
 
