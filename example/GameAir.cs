@@ -147,7 +147,7 @@ public static partial class GameScene
 		card.gameObject.SetActive(false);
 		am.planeViewSample = card.gameObject;
 
-		// The selected plane's info panel.
+		// The selected plane's info panel, Follow under it: only a selected plane can be followed.
 		y = H - 450;
 		var info = am.planeInfoPanel = Make.Image(Canvas, "PlaneInfo", x, y, 240, 200, Make.Sprite("Panel"), true).gameObject;
 		am.planeInfoNameText = Make.Text(info, "Name", x, y + 80);
@@ -159,6 +159,7 @@ public static partial class GameScene
 		am.ButtonImage = am.planeInfoButtonNextState.GetComponent<Image>();
 		am.defaultButton = am.ButtonImage.sprite;
 		am.greenButton = Make.Sprite("GreenButton");
+		Make.Button(info, "Follow", x, y - 125, MyCamera.Instance.FollowCurrent);
 		info.SetActive(false);
 
 		// The handling window: one button per service, with its done and unavailable states.

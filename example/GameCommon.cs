@@ -39,7 +39,6 @@ public static partial class GameScene
 		Make.On(mouse.gameObject, EventTriggerType.PointerDown, drag.OnPointerDown);
 		Make.On(mouse.gameObject, EventTriggerType.PointerUp, drag.OnPointerUp);
 		var cameraButtons = Make.UI("CameraButtons", Canvas, W - 70, 200, 120, 150);
-		Make.Button(cameraButtons, "Follow", W - 70, 250, myCamera.FollowCurrent);
 		Make.Button(cameraButtons, "Runway", W - 70, 200, myCamera.MoveToRunway);
 		Make.Button(cameraButtons, "Terminal", W - 70, 150, myCamera.MoveToTerminal);
 

@@ -110,6 +110,9 @@ public class MenuAndSettingsTests : Play
 		Assert.NotEqual(Vector3.zero, dragged);
 		Do("press Canvas/SceneMouse", "mouse 5000 5000", "release");
 		Assert.True((dragged - rig.position).magnitude < 0.01f);
+
+		Do("click Canvas/Planes/PlaneCard(Clone)", "click Canvas/PlaneInfo/Follow", "wait 1", "click Canvas/SceneMouse");
+		Assert.Equal(new Vector3(-500, 100, 0), rig.position);
 	}
 
 	[Fact]
