@@ -35,7 +35,7 @@ public static partial class GameScene
 		var drag = rig.AddComponent<CameraMove>();
 		drag.myCamera = rig.transform;
 		drag.centerPoint = Make.Obj("CameraCenter", World, new Vector3(0, 0, 100)).transform;
-		drag.Radius = 300;
+		drag.Radius = 650; // covers where the camera is sent: planes followed from (-500, 100, 0) on arrival to (600, 150, 0) on departure
 		Make.On(mouse.gameObject, EventTriggerType.PointerDown, drag.OnPointerDown);
 		Make.On(mouse.gameObject, EventTriggerType.PointerUp, drag.OnPointerUp);
 		var cameraButtons = Make.UI("CameraButtons", Canvas, W - 70, 200, 120, 150);

@@ -113,6 +113,8 @@ public class MenuAndSettingsTests : Play
 
 		Do("click Canvas/Planes/PlaneCard(Clone)", "click Canvas/PlaneInfo/Follow", "wait 1", "click Canvas/SceneMouse");
 		Assert.Equal(new Vector3(-500, 100, 0), rig.position);
+		Do("press Canvas/SceneMouse", "mouse 500 540", "release");
+		Assert.True(rig.position.x > -500);
 	}
 
 	[Fact]
