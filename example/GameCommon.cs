@@ -35,11 +35,10 @@ public static partial class GameScene
 		var drag = rig.AddComponent<CameraMove>();
 		drag.myCamera = rig.transform;
 		drag.centerPoint = Make.Obj("CameraCenter", World, new Vector3(0, 0, 100)).transform;
-		drag.Radius = 300;
+		drag.Radius = 650; // covers where the camera is sent: planes followed from (-500, 100, 0) on arrival to (600, 150, 0) on departure
 		Make.On(mouse.gameObject, EventTriggerType.PointerDown, drag.OnPointerDown);
 		Make.On(mouse.gameObject, EventTriggerType.PointerUp, drag.OnPointerUp);
 		var cameraButtons = Make.UI("CameraButtons", Canvas, W - 70, 200, 120, 150);
-		Make.Button(cameraButtons, "Follow", W - 70, 250, myCamera.FollowCurrent);
 		Make.Button(cameraButtons, "Runway", W - 70, 200, myCamera.MoveToRunway);
 		Make.Button(cameraButtons, "Terminal", W - 70, 150, myCamera.MoveToTerminal);
 
@@ -63,6 +62,7 @@ public static partial class GameScene
 		clock.rotationNight.eulerAngles = new Vector3(-30, 0, 0);
 		clock.timeLineParent = (RectTransform)Make.UI("TimeLine", top, W / 2, H - 35, 960, 6).transform;
 		clock.timeLine = (RectTransform)Make.Image(clock.timeLineParent.gameObject, "Marker", W / 2 - 480, H - 35, 4, 10).transform;
+		clock.timeLine.anchorMin = clock.timeLine.anchorMax = new Vector2(0, 0.5f); // TimeKeeper places it from the bar's left end
 
 		UI = Make.Obj("UIManager", Canvas).AddComponent<UIManager>();
 		var controls = Make.UI("Controls", Canvas, 70, H / 2, 120, 400);

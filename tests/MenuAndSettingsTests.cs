@@ -77,10 +77,12 @@ public class MenuAndSettingsTests : Play
 		Assert.True(sound.sceneMusicSource.isPlaying);
 		sound.Click();
 		Assert.Equal((sound.click, true), (sound.soundSource.clip, sound.soundSource.mute));
+		Do("click Canvas/Settings/MusicButton");
 
 		Relaunch();
 		StartGame();
 		Assert.Equal(0.3f, Get<Slider>("Canvas/Settings/MusicSlider").value, 3);
+		Assert.Equal("MusicOff", Get<Image>("Canvas/Settings/MusicButton").sprite.name);
 		Assert.Equal("SoundOff", Get<Image>("Canvas/Settings/SoundButton").sprite.name);
 	}
 
@@ -108,6 +110,11 @@ public class MenuAndSettingsTests : Play
 		Assert.NotEqual(Vector3.zero, dragged);
 		Do("press Canvas/SceneMouse", "mouse 5000 5000", "release");
 		Assert.True((dragged - rig.position).magnitude < 0.01f);
+
+		Do("click Canvas/Planes/PlaneCard(Clone)", "click Canvas/PlaneInfo/Follow", "wait 1", "click Canvas/SceneMouse");
+		Assert.Equal(new Vector3(-500, 100, 0), rig.position);
+		Do("press Canvas/SceneMouse", "mouse 500 540", "release");
+		Assert.True(rig.position.x > -500);
 	}
 
 	[Fact]
