@@ -132,9 +132,10 @@ namespace AirportTycoon
         {
             // Loads saved records into the items that already exist, in slot order. This requires
             // Start to have spawned at least as many items as were saved.
+            List<AirplaneItem> bought = allItems.Where(w => w != null).ToList();
             for (int i = 0; i < records[0].Count; i++)
             {
-                SampleSaveManager.LoadSubject(records[0][i], allItems.Where(w => w != null).ElementAt(i));
+                SampleSaveManager.LoadSubject(records[0][i], bought[i]);
             }
         }
     }
