@@ -111,7 +111,7 @@ public abstract class SampleCoder {
 		}
 
 		public static Color[] StringToColors (string coded) {
-			string[] s = coded.Split (new string[] { internalSeparator }, StringSplitOptions.None);
+			string[] s = coded.Split (new string[] { internalSeparator }, StringSplitOptions.RemoveEmptyEntries);
 			List<Color> colors = new List<Color> ();
 			// Reads colours in groups of four floats; a count not divisible by four throws on the
 			// last group.

@@ -49,12 +49,14 @@ public class ContractTests : Play
 		Assert.Equal(("0/1", "1/2", "1/1"), (TextOf(Current + "Stars"), TextOf(Current + "TerminalLevel"), TextOf(Current + "TowerLevel")));
 		Assert.Equal((true, true, true), (Shown(Current + "StarsNotMet"), Shown(Current + "TerminalNotMet"), Shown(Current + "TowerMet")));
 		Assert.False(Get<Button>(Current + "Accept").interactable);
-		Assert.Equal("PLANES LEFT: 0", TextOf(Offer(3) + "/PlanesLeft"));
+		Assert.Equal("PLANES LEFT: " + c.airplaneCount, TextOf(Offer(3) + "/PlanesLeft"));
 		Assert.Equal(0, Get<Image>(Offer(3) + "/PlanesLeftBar").fillAmount);
 		Assert.False(Shown(Offer(3) + "/NotCurrent"));
 		Assert.True(Shown(Offer(2) + "/NotCurrent"));
 		var previews = Find("World/ContractPlanePoint").transform;
 		Assert.Single(Enumerable.Range(0, previews.childCount), k => previews.GetChild(k).gameObject.activeSelf);
+		// With two plane types, type 2 is shown at size 1 and type 1 at 2.
+		Assert.All(Enumerable.Range(0, previews.childCount), k => Assert.InRange(previews.GetChild(k).localScale.x, 1, 2));
 
 		Do("click " + Offer(1));
 		Assert.Equal("Evening, Night", TextOf(Current + "TimeOfDay"));

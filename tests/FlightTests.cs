@@ -151,6 +151,8 @@ public class FlightTests : Play
 		float money = Money, bonus = plane.bonusMoney;
 		var contract = plane.contract;
 		int count = contract.arrivedCount;
+		// This plane is the contract's last.
+		contract.airplaneCount = count + 1;
 		Click(Next);
 		Until(() => plane.currentState == States.DEPARTURE && Get<Button>(Next).interactable);
 		Assert.False(stand.engaged);
@@ -165,6 +167,7 @@ public class FlightTests : Play
 		Assert.Equal(count + 1, contract.arrivedCount);
 		Assert.Equal(1, PlayerPrefs.GetInt("AirplaneCount"));
 		Do("wait 0.05");
+		Assert.DoesNotContain(contract, ContractManager.Instance.sheduleContracts);
 		Assert.Null(Find(Card));
 		Assert.False(Shown("Canvas/PlaneInfo"));
 	}
@@ -236,8 +239,14 @@ public class FlightTests : Play
 		Assert.Equal("0/40", TextOf(Info + "People"));
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Character>());
 
+		// Too few waiting in the terminal: the ladder is blocked until the terminal has room again.
+		Terminal.Instance.Passengers = 10;
+		Click(Handling + "UploadedPassengers/Button");
+		Assert.True(Shown("Canvas/Shop/Window/Telescopic/Content/Slot(Clone)[0]/PeopleOff"));
+		Until(() => Get<Button>(Slot("Telescopic")).interactable);
+		Assert.False(Shown("Canvas/Shop/Window/Telescopic/Content/Slot(Clone)[0]/PeopleOff"));
 		float money = Money, waiting = Terminal.Instance.Passengers;
-		Send("UploadedPassengers", "Telescopic");
+		Click(Slot("Telescopic"));
 		Assert.InRange(Terminal.Instance.Passengers, waiting - 40, waiting - 39);
 		Do("wait 0.05");
 		Assert.False(Shown(Handling + "UploadedPassengers/Button"));
@@ -248,7 +257,7 @@ public class FlightTests : Play
 		Assert.True(Shown(Done("UploadedPassengers")));
 
 		// The ladder's next boarding from empty, as for the next plane at this stand, pays 40 again.
-		(plane.people, plane.uploadedPassengers, money) = (0, false, Money);
+		(plane.people, plane.uploadedPassengers, money, Terminal.Instance.Passengers) = (0, false, Money, 100);
 		Do("wait 0.05");
 		Send("UploadedPassengers", "Telescopic");
 		Until(() => plane.uploadedPassengers);
@@ -274,6 +283,8 @@ public class FlightTests : Play
 		Do("wait 5");
 		Assert.Equal(250, truck.Fuel);
 
+		// 70 to fill at 4 a frame: the last frame's surplus stays in the truck.
+		plane.fuel = 30;
 		float need = plane.fuelMax - plane.fuel;
 		Click(Slot("FuelTrucks"));
 		Do("wait 0.05");
@@ -281,7 +292,7 @@ public class FlightTests : Play
 		Until(() => plane.refueled);
 		Assert.Equal("100/100", TextOf(Info + "Fuel"));
 		Assert.True(Shown(Done("Refueled")));
-		Assert.InRange(truck.Fuel, 250 - need - 4.1f, 250 - need);
+		Assert.Equal(250 - need, truck.Fuel, 1);
 		Assert.Equal(Color.green, icon.color);
 		Until(() => Vector3.Distance(home, truck.transform.position) < 3);
 		Until(() => truck.Fuel == 250, 20);

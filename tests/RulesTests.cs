@@ -65,6 +65,8 @@ public class RulesTests
 		Assert.Equal((1f, 0.5f, 0.25f, 1f), (c.r, c.g, c.b, c.a));
 		var colours = SampleCoder.Convert.StringToColors(SampleCoder.Convert.MaterialsToString(new[] { new Material { color = Color.red }, new Material { color = Color.green }, new Material { color = Color.blue } }));
 		Assert.Equal(new[] { Color.green, Color.blue }, colours);
+		// A model with one material stores no colour, and that reads back as none.
+		Assert.Empty(SampleCoder.Convert.StringToColors(SampleCoder.Convert.MaterialsToString(new[] { new Material() })));
 		Assert.True(SampleCoder.Convert.StringToBool(SampleCoder.Convert.BoolToString(true)));
 	}
 

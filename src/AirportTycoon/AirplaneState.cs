@@ -29,7 +29,7 @@ namespace AirportTycoon
 		/// </summary>
 		public void SetOn(bool on)
 		{
-			ButtonInteractebleOff.SetActive(!on);
+			ButtonInteractebleOff.SetActive(false);
 			button.gameObject.SetActive(!on);
 			ButtonOn.SetActive(on);
 		}

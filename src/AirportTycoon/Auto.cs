@@ -110,10 +110,11 @@ namespace AirportTycoon
 
         public void FindNewPath(Vector3 target)
         {
-            // Only one search runs at a time. Requests made while one is running are dropped, so
-            // the running target wins.
-            if (findPathCoroutine == null)
-                findPathCoroutine = StartCoroutine(FindNewPathCoroutine(target));
+            // Only one search runs at a time. A new request stops the running one, so the newest
+            // target wins and a target that is never reached holds off no later request.
+            if (findPathCoroutine != null)
+                StopCoroutine(findPathCoroutine);
+            findPathCoroutine = StartCoroutine(FindNewPathCoroutine(target));
         }
 
         private IEnumerator FindNewPathCoroutine(Vector3 target)

@@ -66,7 +66,7 @@ namespace AirportTycoon
                 {
                     last = (int)airplane.people;
                     GameObject character = Instantiate(Terminal.Instance.Characters[UnityEngine.Random.Range(0, Terminal.Instance.Characters.Length)], CharacterPoint.position, CharacterPoint.rotation);
-                    Destroy(character, Terminal.Instance.Characters[UnityEngine.Random.Range(0, Terminal.Instance.Characters.Length)].GetComponent<Character>().DestroyTimer);
+                    Destroy(character, character.GetComponent<Character>().DestroyTimer);
                     character.GetComponent<Character>().MoveTo(airplane.stand.CharacterPoint);
                     character.GetComponent<Character>().autoGangway = this;
 

@@ -47,7 +47,7 @@ namespace AirportTycoon
             {
                 //выпрыгиваем дым и монеты
                 var boom = Instantiate(SmokeAndMonet, transform.position, transform.rotation);
-                Destroy(boom, Smoke.GetComponent<ParticleSystem>().main.duration);
+                Destroy(boom, SmokeAndMonet.GetComponent<ParticleSystem>().main.duration);
                 //добовляем человека в самолет
                 autoGangway.AddPeople();
             }

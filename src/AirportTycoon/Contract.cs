@@ -121,8 +121,8 @@ namespace AirportTycoon
             Destroy(planeObj.GetComponent<Airplane>());
 
 			// Larger type numbers give a smaller preview. For example, with 4 types, type 1 is
-			// scaled by 2.
-			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType - 1;
+			// scaled by 4 and type 4 by 1.
+			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType + 1;
 			planeObj.transform.localScale = new Vector3(size, size, size);
 			MeshRenderer rend = planeObj.GetComponent<MeshRenderer>();
 			// Renderer.materials returns a copy, so the edited array has to be assigned back at
@@ -204,7 +204,7 @@ namespace AirportTycoon
 
 			airplanes.Remove(airplane);
 
-			if(arrivedCount > airplaneCount)Destroy();
+			if(arrivedCount >= airplaneCount)Destroy();
 		}
 
 		/// <summary>
@@ -388,6 +388,7 @@ namespace AirportTycoon
 		public void Delete()
 		{
 			ContractManager.Instance.RemoveContract(this);
+			Destroy (planeObj);
 			Destroy (gameObject);
 		}
 
@@ -849,11 +850,11 @@ namespace AirportTycoon
 			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint) as GameObject;
 			Destroy(planeObj.GetComponent<Airplane>());
 
-			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType - 1;
+			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType + 1;
 			planeObj.transform.localScale = new Vector3(size, size, size);
 			MeshRenderer rend = planeObj.GetComponent<MeshRenderer>();
 			Material[] mat = rend.materials;
-			for(int i = 1; i < airlaneColors.Length; i++)
+			for(int i = 1; i < rend.materials.Length; i++)
 			{
 				Color color = airlaneColors[i];
 				Material oldMat = mat[i];

@@ -31,7 +31,7 @@ namespace AirportTycoon
             // Compared by reference, so the overlay is hidden only for the exact contract instance
             // held by ContractManager.
             NotCurrent.SetActive(ContractManager.Instance.currentContract != contract);
-            planesLeftText.text = "PLANES LEFT: " + contract.arrivedCount.ToString();
+            planesLeftText.text = "PLANES LEFT: " + (contract.airplaneCount - contract.arrivedCount).ToString();
             // Cast to float avoids integer division, which would give 0 or 1. For example, 3
             // arrived of 12 gives a fill of 0.25. An airplaneCount of zero gives NaN or infinity.
             planesLeftProgress.fillAmount = (float)contract.arrivedCount / (float)contract.airplaneCount;

@@ -85,13 +85,14 @@ namespace AirportTycoon
                 FuelIcon.gameObject.SetActive(false);                
                 if (isUploading)//Если заливаем самолет
                 {
-                    // The truck's Fuel is reduced here with no check against zero, so a truck can
-                    // deliver more than it carries and go negative.
+                    // The truck is only sent when it holds what the plane needs (ShopSlot), and
+                    // the last frame's surplus goes back to the truck.
                     airplane.fuel += Shop.Instance.shopParams.RefuelersUploadingSpeeds[Level - 1] * Time.deltaTime;//Заливаем самолет
                     Fuel -= Shop.Instance.shopParams.RefuelersUploadingSpeeds[Level - 1] * Time.deltaTime;//Вычитаем топливо у заправщика
                     // Stops at fuelMax, then finishes service, which sends the truck back to base.
                     if (airplane.fuel >= airplane.fuelMax)//Обработка когда полностью залили самолет
                     {
+                        Fuel += airplane.fuel - airplane.fuelMax;
                         airplane.fuel = airplane.fuelMax;
                         isUploading = false;
                         OnUploadingEnd();

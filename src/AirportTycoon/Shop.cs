@@ -225,10 +225,10 @@ namespace AirportTycoon
     {
 		  if (money >= price)
       {
-        money -= price;
         // Level 0 becomes 1 on the first purchase; any higher level counts as an upgrade.
         if (levelItems[item][number] < 5)
         {
+          money -= price;
           levelItems[item][number]++;
           if (levelItems[item][number] == 1)
           {

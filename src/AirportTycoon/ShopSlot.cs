@@ -314,14 +314,19 @@ namespace AirportTycoon
                     }
                     else if (window == Shop.ShopWindows.TelescopicLadders)
                     {
-                        // Telescopic ladders only get disabled here and are never re-enabled in
-                        // this branch. The interactable state stays until the shop mode resets it.
+                        // Telescopic ladders are blocked as auto ladders are. The ladder stays
+                        // bound to its stand's plane, so its engaged flag doesn't block it.
                         if(AirplaneManager.Instance.currentAirplane != null)
                         if (!Terminal.Instance.CanReserved(AirplaneManager.Instance.currentAirplane)  && Shop.Instance.currentStage == Shop.StagesOfLoading.UploadedPassengers)
                         {
                             MainButton.interactable = false;
                             peopleOff.SetActive(true);
 
+                        }
+                        else
+                        {
+                            MainButton.interactable = true;
+                            peopleOff.SetActive(false);
                         }
                         
                     }
@@ -359,6 +364,7 @@ namespace AirportTycoon
             {
                 MainButton.interactable = true;
                 peopleOff.SetActive(false);
+                fuelOff.SetActive(false);
             }
         }
 

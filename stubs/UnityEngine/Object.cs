@@ -193,6 +193,7 @@ namespace UnityEngine
         internal override void OnEnabledChanged() => Engine.Sync(this);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
