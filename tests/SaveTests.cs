@@ -139,6 +139,11 @@ public class SaveTests : Play
 		SaveAndRestart();
 		Assert.Equal(Airplane.AirplaneStates.MOVING_TO_APRON, Plane.currentState);
 		Assert.True((Plane.transform.position - part).magnitude < 16, $"{Plane.transform.position} is not on its part from {part}");
+		Do("wait 9");
+		Assert.Equal(2, Plane.currentPath);
+		SaveAndRestart();
+		Do("wait 1");
+		Assert.True(Plane.transform.position.x < 170, $"{Plane.transform.position} is not on apron path 2");
 		Do("wait 20");
 		Assert.Equal("CHOOSE A STAND", TextOf("Canvas/PlaneInfo/Status"));
 		Assert.Equal(new Vector3(140, 0, 80), Plane.transform.position);
@@ -148,6 +153,13 @@ public class SaveTests : Play
 		Do("click Canvas/Planes/PlaneCard(Clone)", "tap World/Stands/Stand1", "wait 25");
 		Assert.Equal("HANDLING", TextOf("Canvas/PlaneInfo/Status"));
 		Assert.Equal(new Vector3(-80, 0, 140), Plane.transform.position);
+
+		Plane.droppedPassengers = Plane.unloadedBuggage = Plane.refueled = Plane.uploadedBuggage = Plane.uploadedPassengers = true;
+		Do("click Canvas/PlaneInfo/NextState", "wait 16.5");
+		Assert.Equal((Airplane.AirplaneStates.TAKE_OFF_RUN, 0), (Plane.currentState, Plane.currentPath));
+		SaveAndRestart();
+		Do("wait 8");
+		Assert.Equal(Airplane.AirplaneStates.DEPARTURE, Plane.currentState);
 	}
 
 	[Fact]

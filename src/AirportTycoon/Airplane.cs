@@ -464,7 +464,7 @@ namespace AirportTycoon
             Loading = false;
             if (currentPath < PathsManager.Instance.MoveToApron.paths.Length)
             {
-                // currentPath can be -1 after restore, when the saved value was 0.
+                // After a restore currentPath is not -1: only a plane waiting for path 1 or later is stepped back.
                 if(currentPath < 0) { currentPath = 0; }
                 if (!PathsManager.Instance.MoveToApron.paths[currentPath].engaged)
                 {
@@ -646,11 +646,12 @@ namespace AirportTycoon
 
             nextPart = SampleCoder.Convert.StringToInt(stored[9]);
             currentPath = SampleCoder.Convert.StringToInt(stored[10]);
-            // The saved path index is stepped back by one because MovingToApron and TakeOffRun
-            // increment currentPath before moving when nextPart is zero or less and neither
-            // Loading nor waitNextPath is set. For example, a saved 2 becomes 1 here and moves on
-            // to 2 again on the next advance.
-            currentPath--;
+            // A plane saved waiting for its next path (waitNextPath) has currentPath already
+            // stepped on to that path, while its part and position are still on the previous one,
+            // so only then is the index stepped back by one: it reruns that path, and MovingToApron
+            // or TakeOffRun steps on when it ends. A moving plane keeps its path, because the
+            // forced waitNextPath below blocks their increment. For example, a waiting 2 becomes 1.
+            if (SampleCoder.Convert.StringToBool(stored[12])) { currentPath--; }
 
             MovingToApronStart = SampleCoder.Convert.StringToBool(stored[11]);
             waitNextPath = SampleCoder.Convert.StringToBool(stored[12]);
