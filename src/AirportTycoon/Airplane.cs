@@ -464,7 +464,8 @@ namespace AirportTycoon
             Loading = false;
             if (currentPath < PathsManager.Instance.MoveToApron.paths.Length)
             {
-                // After a restore currentPath is not -1: only a plane waiting for path 1 or later is stepped back.
+                // After a restore currentPath is not -1: only a plane waiting for path 1 or later
+                // is stepped back.
                 if(currentPath < 0) { currentPath = 0; }
                 if (!PathsManager.Instance.MoveToApron.paths[currentPath].engaged)
                 {
@@ -646,15 +647,15 @@ namespace AirportTycoon
 
             nextPart = SampleCoder.Convert.StringToInt(stored[9]);
             currentPath = SampleCoder.Convert.StringToInt(stored[10]);
+
+            MovingToApronStart = SampleCoder.Convert.StringToBool(stored[11]);
+            waitNextPath = SampleCoder.Convert.StringToBool(stored[12]);
             // A plane saved waiting for its next path (waitNextPath) has currentPath already
             // stepped on to that path, while its part and position are still on the previous one,
             // so only then is the index stepped back by one: it reruns that path, and MovingToApron
             // or TakeOffRun steps on when it ends. A moving plane keeps its path, because the
             // forced waitNextPath below blocks their increment. For example, a waiting 2 becomes 1.
-            if (SampleCoder.Convert.StringToBool(stored[12])) { currentPath--; }
-
-            MovingToApronStart = SampleCoder.Convert.StringToBool(stored[11]);
-            waitNextPath = SampleCoder.Convert.StringToBool(stored[12]);
+            if (waitNextPath) { currentPath--; }
             people = SampleCoder.Convert.StringToFloat(stored[13]);
             peopleMax = SampleCoder.Convert.StringToFloat(stored[14]);
             baggage = SampleCoder.Convert.StringToFloat(stored[15]);

@@ -854,7 +854,7 @@ namespace AirportTycoon
 			planeObj.transform.localScale = new Vector3(size, size, size);
 			MeshRenderer rend = planeObj.GetComponent<MeshRenderer>();
 			Material[] mat = rend.materials;
-			for(int i = 1; i < rend.materials.Length; i++)
+			for(int i = 1; i < mat.Length; i++)
 			{
 				Color color = airlaneColors[i];
 				Material oldMat = mat[i];
