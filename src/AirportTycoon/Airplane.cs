@@ -677,8 +677,7 @@ namespace AirportTycoon
             nextPart = currentPart;
 
             transform.position = pathCoord;
-            Quaternion toQ = SampleCoder.Convert.StringToQuaternion(stored[23]);
-            transform.rotation = toQ;
+            transform.rotation = SampleCoder.Convert.StringToQuaternion(stored[23]);
             // Loading tells the state start handlers to skip their first Move call, so a restored
             // plane stays at its saved position instead of starting its path from the beginning.
             Loading = true;
@@ -729,8 +728,7 @@ namespace AirportTycoon
 
         protected override List<PreservableObject>[] PreservedSubjects()
         {
-            List<PreservableObject>[] result = null;
-            return result;
+            return null;
         }
         protected override void RestoreSubjects(List<int>[] records)
         {

@@ -79,8 +79,7 @@ namespace AirportTycoon
         }
         protected override List<PreservableObject>[] PreservedSubjects()
         {
-            List<PreservableObject>[] result = null;
-            return result;
+            return null;
         }
         protected override void RestoreStrings(string[] stored)
         {

@@ -84,7 +84,7 @@ namespace AirportTycoon
                 if (airplane == AirplaneManager.Instance.currentAirplane)
                 {
                     AirplaneManager.Instance.droppedPassengers.SetInteractable(false);
-                };
+                }
             }
             else if (isUploading)
             {
@@ -105,7 +105,7 @@ namespace AirportTycoon
                 if (airplane == AirplaneManager.Instance.currentAirplane)
                 {
                     AirplaneManager.Instance.uploadedPassengers.SetInteractable(false);
-                };
+                }
             }
         }
 

@@ -34,7 +34,7 @@ namespace AirportTycoon
 		private int last;
 
 		// Use this for initialization
-		 new void Start()
+		void Start()
 		{
 			// RestoreStrings may already have spawned the trailer before Start runs, so a second
 			// one is not created.
@@ -50,7 +50,7 @@ namespace AirportTycoon
 		}
 
 		// Update is called once per frame
-		new void Update()
+		void Update()
 		{
 			// Mirrors the selected plane's baggage flags into the panel; loading is only clickable
 			// once unloading is done.

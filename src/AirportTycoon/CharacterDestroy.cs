@@ -7,11 +7,6 @@ namespace AirportTycoon
 	/// </summary>
 	public class CharacterDestroy : MonoBehaviour
 	{
-		public CharacterDestroy()
-		{
-
-		}
-
 		void OnTriggerEnter(Collider other)
 		{
 			var character = other.GetComponent<Character>();

@@ -104,7 +104,7 @@ namespace AirportTycoon
 			airplaneCount = Random.Range((int)ContractManager.Instance.contractLevels[Level].airplaneCount.x, (int)ContractManager.Instance.contractLevels[Level].airplaneCount.y + 1);
 			arrivedCount = 0;
 
-			GameObject tmp = Instantiate(ContractManager.Instance.contractPrefab, ContractManager.Instance.contracts) as GameObject;
+			GameObject tmp = Instantiate(ContractManager.Instance.contractPrefab, ContractManager.Instance.contracts);
 			tmp.SetActive(true);
 			contractView = tmp.GetComponent<ContractView>();
 			contractView.airlines.text = airline;
@@ -115,7 +115,7 @@ namespace AirportTycoon
 
 			// airplaneType is 1-based, so the type array is indexed with airplaneType - 1.
 			int planeCount = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
-			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint) as GameObject;
+			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
             // The preview model is display only, so its Airplane behaviour is stripped and it
             // never acts as a real flight.
             Destroy(planeObj.GetComponent<Airplane>());
@@ -398,7 +398,7 @@ namespace AirportTycoon
 		/// </summary>
 		public void ApplyContract()
 		{
-			GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView) as GameObject;
+			GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
 			tmp.SetActive(true);
 			applyContractView = tmp.GetComponent<ApplyContractView>();
 			applyContractView.contract = this;
@@ -422,14 +422,14 @@ namespace AirportTycoon
 			else
 				deltaPosition = Vector3.zero;
 
-			GameObject tmp = Instantiate(applyContractView.gameObject, ContractManager.Instance.sheduleContent) as GameObject;
+			GameObject tmp = Instantiate(applyContractView.gameObject, ContractManager.Instance.sheduleContent);
 			dublicateContractView = tmp.GetComponent<ApplyContractView> ();
 
 			// A fresh card has three children. The two extra copies are added once, so they are
 			// not added again when a copy of a scheduled block is made.
 			if (dublicateContractView.transform.childCount == 3) {
-				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform) as GameObject;
-				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform) as GameObject;
+				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
+				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
 				goodview1.SetActive (true);
 				goodview2.SetActive (true);
 
@@ -593,8 +593,6 @@ namespace AirportTycoon
 
 			Vector3 mPos = Input.mousePosition;
 
-			Vector3 dubPos = dublicateContractView.transform.position;
-
 			Vector3[] corners = new Vector3[4];
 			dublicateContractView.GetComponent<RectTransform>().GetWorldCorners(corners);
 			// magnitude is how many slots the cursor sits inside the block's left edge.
@@ -700,7 +698,7 @@ namespace AirportTycoon
 				ContractManager.Instance.MoveToSchedule(this);
 				
 			} else if(ContractManager.Instance.isContracts) {
-				GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView) as GameObject;
+				GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
 				tmp.SetActive(true);
 
 				Destroy(applyContractView.gameObject);
@@ -847,7 +845,7 @@ namespace AirportTycoon
 			// The preview model is chosen at random again on load, so the restored plane may not
 			// be the variant shown before saving.
 			int planeCount = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
-			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint) as GameObject;
+			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
 			Destroy(planeObj.GetComponent<Airplane>());
 
 			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType + 1;
@@ -878,15 +876,15 @@ namespace AirportTycoon
 				ApplyContract ();
 			} else if (ContractManager.Instance.sheduleContracts.Contains (this)) {
 				Debug.Log ("Load Contract");
-				GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container) as GameObject;
+				GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
 				tmp.SetActive (true);
 
 				applyContractView = tmp.GetComponent<ApplyContractView> ();
 				applyContractView.contract = this;
 
 				if (applyContractView.transform.childCount == 3) {
-					GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform) as GameObject;
-					GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform) as GameObject;
+					GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+					GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
 					goodview1.SetActive (true);
 					goodview2.SetActive (true);
 
@@ -937,15 +935,15 @@ namespace AirportTycoon
 			arrivalTime.minute = 0;
 
 			Debug.Log("А");
-			GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container) as GameObject;
+			GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
 			tmp.SetActive (true);
 
 			applyContractView = tmp.GetComponent<ApplyContractView> ();
 			applyContractView.contract = this;
 
 			if (applyContractView.transform.childCount == 3) {
-				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform) as GameObject;
-				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform) as GameObject;
+				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
 				goodview1.SetActive (true);
 				goodview2.SetActive (true);
 

@@ -508,7 +508,7 @@ namespace AirportTycoon
 			this.curentContractView.timeOfDay.text = time;
 
 			// bonusTime is in minutes: 135 shows as "2 h 15 m".
-			int hours = (int)((float)currentContract.bonusTime / 60);
+			int hours = currentContract.bonusTime / 60;
 			int minutes = currentContract.bonusTime - hours * 60;
 
 			this.curentContractView.bonusTime.text = hours.ToString () + " h " + minutes.ToString () + " m";

@@ -34,7 +34,7 @@ namespace AirportTycoon
             planesLeftText.text = "PLANES LEFT: " + (contract.airplaneCount - contract.arrivedCount).ToString();
             // Cast to float avoids integer division, which would give 0 or 1. For example, 3
             // arrived of 12 gives a fill of 0.25. An airplaneCount of zero gives NaN or infinity.
-            planesLeftProgress.fillAmount = (float)contract.arrivedCount / (float)contract.airplaneCount;
+            planesLeftProgress.fillAmount = (float)contract.arrivedCount / contract.airplaneCount;
         }//Обновление 
     }
 

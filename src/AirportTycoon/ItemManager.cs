@@ -89,10 +89,8 @@ namespace AirportTycoon
                 //Возвращаем созданное
                 while (allItems.Count <= index)
                     allItems.Add(null);
-                allItems[index] = (AirplaneItem)auto;
-                // The cast assumes every prefab's Auto component is an AirplaneItem. Otherwise it
-                // throws.
-                return (AirplaneItem)auto;
+                allItems[index] = auto;
+                return auto;
             }
             // Returns null when all MaxItem slots are full.
             return null;

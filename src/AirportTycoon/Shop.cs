@@ -175,7 +175,7 @@ namespace AirportTycoon
       {
         for (var i = 0; i < levelItems[j].Count; i++)
         {
-          GameObject go = Instantiate (SlotPrefab, shopContents [j].transform) as GameObject;
+          GameObject go = Instantiate (SlotPrefab, shopContents [j].transform);
           ShopSlot sl = go.GetComponent<ShopSlot> ();
           sl.window = (ShopWindows)j;
           sl.Number = i;

@@ -263,7 +263,7 @@ namespace AirportTycoon
         public void SaveTime()
         {
             // Only the seconds count is saved. LoadTime rebuilds the whole time from it.
-            PlayerPrefs.SetFloat("Time", (float)currentTime.second);
+            PlayerPrefs.SetFloat("Time", currentTime.second);
         }
 
         public void LoadTime()

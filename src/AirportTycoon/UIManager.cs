@@ -117,7 +117,6 @@ namespace AirportTycoon
             Shop.Instance.ClearAll();
             // Deleting Time makes LoadTime treat the next load as a new game.
             PlayerPrefs.DeleteKey("Time");
-            int last = PlayerPrefs.GetInt("AirplaneCount", 0);
             Loading.SetActive(true);
             SceneManager.LoadSceneAsync(1);
         }
