@@ -109,10 +109,10 @@ public class ContractTests : Play
 		((RectTransform)block.transform).GetWorldCorners(corners);
 		Assert.Equal(GameScene.TimetableLeft + 4 * GameScene.SlotW, corners[0].x, 1);
 		Assert.Equal(GameScene.TimetableTop - 1.5f * GameScene.RowH, block.transform.position.y, 1);
-		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 1].contractView == block));
+		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.points[i, 1].contractView == block));
 		Drag(c, Slot(30, 3), Nowhere);
 		Assert.Equal((1, 0), HourMinute(c.arrivalTime));
-		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 1].contractView == Card(c)));
+		Assert.Equal(Enumerable.Range(4, 17), Enumerable.Range(0, 96).Where(i => Contracts.points[i, 1].contractView == Card(c)));
 
 		// Moved on the timetable, it is booked at its new place once.
 		Drag(c, Slot(20, 2));
@@ -124,7 +124,7 @@ public class ContractTests : Play
 		Assert.Contains(c, Contracts.applyContracts);
 		Assert.DoesNotContain(c, Contracts.sheduleContracts);
 		Assert.StartsWith(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(c).gameObject));
-		Assert.True(Contracts.poins[10, 1].isActive());
+		Assert.True(Contracts.points[10, 1].isActive());
 	}
 
 	[Fact]
@@ -220,7 +220,7 @@ public class ContractTests : Play
 		StartGame();
 		Do("click Canvas/OpenContracts");
 		var first = Contracts.sheduleContracts.Single(k => k.arrivalTime.hour == 6);
-		Assert.Equal(Enumerable.Range(24, 17), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 0].contractView == Card(first)));
+		Assert.Equal(Enumerable.Range(24, 17), Enumerable.Range(0, 96).Where(i => Contracts.points[i, 0].contractView == Card(first)));
 		// The restored block moves over its own slots.
 		Drag(first, Slot(34, 0));
 		Assert.Equal((6, 30), HourMinute(first.arrivalTime));
@@ -244,19 +244,19 @@ public class ContractTests : Play
 		Drag(wrap, Slot(2, 2));
 		Assert.Equal((22, 30), HourMinute(wrap.arrivalTime));
 		var block = Card(wrap);
-		Assert.Equal(Enumerable.Range(0, 10).Concat(Enumerable.Range(90, 6)), Enumerable.Range(0, 96).Where(i => Contracts.poins[i, 2].contractView == block));
+		Assert.Equal(Enumerable.Range(0, 10).Concat(Enumerable.Range(90, 6)), Enumerable.Range(0, 96).Where(i => Contracts.points[i, 2].contractView == block));
 
 		// A run taken at 10:00 to 14:00 pushes a drop onto it to the nearest free run, ending at 10:00.
 		Drag(first, Slot(48, 3));
 		Assert.Equal((10, 0), HourMinute(first.arrivalTime));
 		Drag(pushed, Slot(34, 3));
 		Assert.Equal((5, 15), HourMinute(pushed.arrivalTime));
-		Assert.Equal(Card(first), Contracts.poins[40, 3].contractView);
+		Assert.Equal(Card(first), Contracts.points[40, 3].contractView);
 
 		// An evening-and-night card let go at 14:00: every run within 10 slots is greyed, so it goes back.
 		Drag(night, Slot(56, 4));
 		Assert.Contains(night, Contracts.applyContracts);
 		Assert.StartsWith(List + "Applied/AppliedCard(Clone)", Host.PathOf(Card(night).gameObject));
-		Assert.DoesNotContain(Enumerable.Range(0, 96), i => Contracts.poins[i, 4].contractView != null);
+		Assert.DoesNotContain(Enumerable.Range(0, 96), i => Contracts.points[i, 4].contractView != null);
 	}
 }

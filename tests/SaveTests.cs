@@ -106,7 +106,7 @@ public class SaveTests : Play
 		Assert.Equal(new[] { 1, 1, 1, 1 }, lists.Select(l => l.Length));
 		var details = new[] { offered, applied, booked }.Select(Details).ToArray();
 		var (block, arrival) = (Card(booked).transform.position, booked.arrivalTime.second);
-		bool Booked(int i) => Contracts.poins[i, 2].contractView != null;
+		bool Booked(int i) => Contracts.points[i, 2].contractView != null;
 		Assert.True(Enumerable.Range((int)arrival / 900, booked.timeCount).All(Booked));
 		SaveAndRestart();
 		Do("click Canvas/OpenContracts");

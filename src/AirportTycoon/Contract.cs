@@ -476,23 +476,23 @@ namespace AirportTycoon
 			// A negative start means the block began on the previous day. Its left edge is placed
 			// that many slot widths before slot 0.
 			if (start < 0) {
-				applyContractView.transform.position = ContractManager.Instance.poins[0, line].transform.position 
+				applyContractView.transform.position = ContractManager.Instance.points[0, line].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.poins[end, line].transform.position
-						- (ContractManager.Instance.poins[0, line].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, line].transform.position
+						- (ContractManager.Instance.points[0, line].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 
-			} else if (end >= ContractManager.Instance.poins.GetLength(0)) {
-				applyContractView.transform.position = ContractManager.Instance.poins[start, line].transform.position +
-					(ContractManager.Instance.poins[ContractManager.Instance.poins.GetLength(0) - 1, line].transform.position +
+			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
+				applyContractView.transform.position = ContractManager.Instance.points[start, line].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, line].transform.position +
 						new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) *
-						(end - ContractManager.Instance.poins.GetLength(0)) -
-						ContractManager.Instance.poins[start, line].transform.position)
+						(end - ContractManager.Instance.points.GetLength(0)) -
+						ContractManager.Instance.points[start, line].transform.position)
 					/ 2;
 				applyContractView.transform.position += new Vector3(1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
 			} else {
-				applyContractView.transform.position = ContractManager.Instance.poins[start, line].transform.position +
-					(ContractManager.Instance.poins[end, line].transform.position -
-						ContractManager.Instance.poins[start, line].transform.position)
+				applyContractView.transform.position = ContractManager.Instance.points[start, line].transform.position +
+					(ContractManager.Instance.points[end, line].transform.position -
+						ContractManager.Instance.points[start, line].transform.position)
 					/ 2;
 			}
 
@@ -514,48 +514,48 @@ namespace AirportTycoon
 			int end = timeCount + start;
 
 			if (start < 0) {
-				dublicateContractView.transform.position = ContractManager.Instance.poins[0, positionString].transform.position 
+				dublicateContractView.transform.position = ContractManager.Instance.points[0, positionString].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.poins[end, positionString].transform.position
-						- (ContractManager.Instance.poins[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, positionString].transform.position
+						- (ContractManager.Instance.points[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 
 				// A wrapped block claims both the first end slots and the last -start slots. For
 				// example, with 96 slots, start -2 and timeCount 4, it claims slots 0, 1, 94 and
 				// 95.
 				for (int i = 0; i < end; i++) {
-					ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 				}
 
-				for (int i = ContractManager.Instance.poins.GetLength (0) + start; i < ContractManager.Instance.poins.GetLength (0); i++) {
-					ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+				for (int i = ContractManager.Instance.points.GetLength (0) + start; i < ContractManager.Instance.points.GetLength (0); i++) {
+					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 				}
 
-			} else if (end >= ContractManager.Instance.poins.GetLength(0)) {
-				dublicateContractView.transform.position = ContractManager.Instance.poins[start, positionString].transform.position +
-					(ContractManager.Instance.poins[ContractManager.Instance.poins.GetLength(0) - 1, positionString].transform.position
-						+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.poins.GetLength(0))
-						- ContractManager.Instance.poins[start, positionString].transform.position) / 2;
+			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
+				dublicateContractView.transform.position = ContractManager.Instance.points[start, positionString].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, positionString].transform.position
+						+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.points.GetLength(0))
+						- ContractManager.Instance.points[start, positionString].transform.position) / 2;
 
-				for (int i = start; i < ContractManager.Instance.poins.GetLength (0); i++) {
-					ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+				for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
+					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 				}
 
 				// Overflow past the last slot continues from slot 0. For example, with 96 slots,
 				// start 94 and timeCount 4, it claims 94, 95, 0 and 1.
-				for (int i = 0; i < end - ContractManager.Instance.poins.GetLength (0); i++) {
-					ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+				for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
+					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 				}
 
 				dublicateContractView.transform.position += new Vector3 (1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
 
 			} else {
 				for (int i = start; i < end; i++) {
-					ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 				}
 
-				dublicateContractView.transform.position = ContractManager.Instance.poins [start, positionString].transform.position +
-				(ContractManager.Instance.poins [end, positionString].transform.position -
-				ContractManager.Instance.poins [start, positionString].transform.position) / 2;
+				dublicateContractView.transform.position = ContractManager.Instance.points [start, positionString].transform.position +
+				(ContractManager.Instance.points [end, positionString].transform.position -
+				ContractManager.Instance.points [start, positionString].transform.position) / 2;
 			}
 
 			dublicateContractView.transform.position -= new Vector3(1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
@@ -638,35 +638,35 @@ namespace AirportTycoon
 				int end = start + timeCount;
 
 				if (start < 0) {
-					dublicateContractView.transform.position = ContractManager.Instance.poins[0, positionString].transform.position 
+					dublicateContractView.transform.position = ContractManager.Instance.points[0, positionString].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.poins[end, positionString].transform.position
-					- (ContractManager.Instance.poins[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, positionString].transform.position
+					- (ContractManager.Instance.points[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 						
 					for (int i = 0; i < end; i++) {
-						ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 					}
 					// Wrapped starts are saved as the matching slot late on the same day, so
 					// arrivalTime.second stays within 0 and one day.
-					arrivalTime.second = (ContractManager.Instance.poins.GetLength(0) + start)*15*60;
-					for (int i = ContractManager.Instance.poins.GetLength (0) + start; i < ContractManager.Instance.poins.GetLength (0); i++) {
-						ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+					arrivalTime.second = (ContractManager.Instance.points.GetLength(0) + start)*15*60;
+					for (int i = ContractManager.Instance.points.GetLength (0) + start; i < ContractManager.Instance.points.GetLength (0); i++) {
+						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 					}
 
-				} else if (end >= ContractManager.Instance.poins.GetLength(0)) {
-					dublicateContractView.transform.position = ContractManager.Instance.poins[start, positionString].transform.position +
-					(ContractManager.Instance.poins[ContractManager.Instance.poins.GetLength(0) - 1, positionString].transform.position
-					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.poins.GetLength(0))
-					- ContractManager.Instance.poins[start, positionString].transform.position) / 2;
+				} else if (end >= ContractManager.Instance.points.GetLength(0)) {
+					dublicateContractView.transform.position = ContractManager.Instance.points[start, positionString].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, positionString].transform.position
+					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.points.GetLength(0))
+					- ContractManager.Instance.points[start, positionString].transform.position) / 2;
 					
 					arrivalTime.second = start*15*60;
 
-					for (int i = start; i < ContractManager.Instance.poins.GetLength (0); i++) {
-						ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+					for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
+						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 					}
 
-					for (int i = 0; i < end - ContractManager.Instance.poins.GetLength (0); i++) {
-						ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+					for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
+						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 					}
 
 					dublicateContractView.transform.position += new Vector3 (1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
@@ -675,12 +675,12 @@ namespace AirportTycoon
 					arrivalTime.second = start*15*60;
 
 					for (int i = start; i < end; i++) {
-						ContractManager.Instance.poins [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
 					}
 
-					dublicateContractView.transform.position = ContractManager.Instance.poins [start, positionString].transform.position +
-					(ContractManager.Instance.poins [end, positionString].transform.position -
-					ContractManager.Instance.poins [start, positionString].transform.position) / 2;
+					dublicateContractView.transform.position = ContractManager.Instance.points [start, positionString].transform.position +
+					(ContractManager.Instance.points [end, positionString].transform.position -
+					ContractManager.Instance.points [start, positionString].transform.position) / 2;
 
 				}
 
@@ -725,28 +725,28 @@ namespace AirportTycoon
 		{
 			if (start < 0) {
 				for (int i = 0; i < end; i++) {
-					if(!ContractManager.Instance.poins [i, str].isActive())
+					if(!ContractManager.Instance.points [i, str].isActive())
 						return false;
 				}
 
-				for (int i = ContractManager.Instance.poins.GetLength(0) + start; i < ContractManager.Instance.poins.GetLength(0); i++) {
-					if(!ContractManager.Instance.poins [i, str].isActive())
+				for (int i = ContractManager.Instance.points.GetLength(0) + start; i < ContractManager.Instance.points.GetLength(0); i++) {
+					if(!ContractManager.Instance.points [i, str].isActive())
 						return false;
 				}
 
-			} else if (end >= ContractManager.Instance.poins.GetLength(0)) {
-				for (int i = start; i < ContractManager.Instance.poins.GetLength (0); i++) {
-					if(!ContractManager.Instance.poins [i, str].isActive())
+			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
+				for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
+					if(!ContractManager.Instance.points [i, str].isActive())
 						return false;
 				}
 
-				for (int i = 0; i < end - ContractManager.Instance.poins.GetLength (0); i++) {
-					if(!ContractManager.Instance.poins [i, str].isActive())
+				for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
+					if(!ContractManager.Instance.points [i, str].isActive())
 						return false;
 				}
 			} else {
 				for (int i = start; i < end; i++) {
-					if (!ContractManager.Instance.poins [i, str].isActive())
+					if (!ContractManager.Instance.points [i, str].isActive())
 						return false;
 				}
 			}

@@ -91,7 +91,7 @@ namespace AirportTycoon
 		public Vector3[] sheduleContentCorners = new Vector3[4];
 
 		[HideInInspector]
-		public ShedulePoint[,] poins = new ShedulePoint[24 * 4, 7];
+		public ShedulePoint[,] points = new ShedulePoint[24 * 4, 7];
 
 
 		void Start ()

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace AirportTycoon
 {
     /// <summary>
-    /// Schedule board cell. Each cell registers itself in ContractManager.Instance.poins by (slot,
+    /// Schedule board cell. Each cell registers itself in ContractManager.Instance.points by (slot,
     /// place) and becomes the current point while the pointer is over it.
     /// </summary>
     public class ShedulePoint : EventTrigger
@@ -34,7 +34,7 @@ namespace AirportTycoon
 
             // Done in Awake so the grid is filled before any Start or Update reads it. place and
             // its hour must already be assigned, and the grid must be large enough for i and j.
-            ContractManager.Instance.poins[i, j] = this;
+            ContractManager.Instance.points[i, j] = this;
         }
 
         void Start()
