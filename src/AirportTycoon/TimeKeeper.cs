@@ -51,7 +51,7 @@ namespace AirportTycoon
         public Transform rotationEvening;
         public Transform rotationNight;
 
-        int curentDay;
+        int currentDay;
 
         public RectTransform timeLineParent;
         public RectTransform timeLine;
@@ -90,7 +90,7 @@ namespace AirportTycoon
                 currentTime.minute = startTime.minute;
 
                 timeOfDay = currentTime.GetTimeOfDay();
-                curentDay = currentTime.day;
+                currentDay = currentTime.day;
             }
             // Until this is set, SetTimeOfDay does nothing, because locations is not filled yet.
             locationIsLoading = true;
@@ -116,17 +116,17 @@ namespace AirportTycoon
             // Scaled deltaTime × 60 means one game minute per real second at time scale 1, so a
             // day lasts 24 real minutes. Pausing stops the clock.
             currentTime.second += Time.deltaTime*60;
-            // Despite the name, this is minutes since midnight. At 12:00 it is 720, which places
-            // the marker at half the timeline width.
-            float currnetSec = currentTime.hour*60 + currentTime.minute;
-            float x = timeLineParent.rect.width * (currnetSec / 1440);
+            // Minutes since midnight. At 12:00 it is 720, which places the marker at half the
+            // timeline width.
+            float currentMinutes = currentTime.hour*60 + currentTime.minute;
+            float x = timeLineParent.rect.width * (currentMinutes / 1440);
             timeLine.anchoredPosition = new Vector2(x, 0);
 
 
             // Contract generation runs once per day change, not every frame.
-            if (curentDay != currentTime.day)
+            if (currentDay != currentTime.day)
             {
-                curentDay = currentTime.day;
+                currentDay = currentTime.day;
                 SoundManager.Instance.NewContract();
                 ContractManager.Instance.GenerateNewContracts();
             }
@@ -163,22 +163,22 @@ namespace AirportTycoon
                 AirportTime hour3 = new AirportTime();
                 hour3.hour = 3;
 
-                // b_1 / b_0 is the fraction of this span that has passed, running from 0 to 1.
-                // Only hour and minute are copied, so the blend moves in whole-minute steps.
-                float b_0 = hour6.second - hour3.second;
+                // elapsed / spanLength is the fraction of this span that has passed, running from
+                // 0 to 1. Only hour and minute are copied, so the blend moves in whole-minute steps.
+                float spanLength = hour6.second - hour3.second;
 
                 AirportTime current = new AirportTime();
                 current.hour = currentTime.hour;
                 current.minute = currentTime.minute;
 
-                float b_1 = current.second - hour3.second;
+                float elapsed = current.second - hour3.second;
 
                 RenderSettings.skybox = eveningNightMaterial;
                 // SetFloat changes the shared material asset itself, so every user of the material
                 // sees the blend.
-                eveningNightMaterial.SetFloat("_Blend", Mathf.Lerp(1,0, b_1/b_0));
-                dirLight.color = Color.Lerp(nightColor, eveningColor, b_1 / b_0);
-                dirLight.transform.rotation = Quaternion.Lerp(rotationNight.rotation, rotationEvening.rotation, b_1 / b_0);
+                eveningNightMaterial.SetFloat("_Blend", Mathf.Lerp(1,0, elapsed/spanLength));
+                dirLight.color = Color.Lerp(nightColor, eveningColor, elapsed / spanLength);
+                dirLight.transform.rotation = Quaternion.Lerp(rotationNight.rotation, rotationEvening.rotation, elapsed / spanLength);
             }
             else if (currentTime.hour >= 6 && currentTime.hour < 9)
             {
@@ -190,17 +190,17 @@ namespace AirportTycoon
                 AirportTime hour6 = new AirportTime();
                 hour6.hour = 6;
 
-                float b_0 = hour9.second - hour6.second;
+                float spanLength = hour9.second - hour6.second;
 
                 AirportTime current = new AirportTime();
                 current.hour = currentTime.hour;
                 current.minute = currentTime.minute;
 
-                float b_1 = current.second - hour6.second;
+                float elapsed = current.second - hour6.second;
 
-                dayEveningMaterial.SetFloat("_Blend", Mathf.Lerp(1, 0, b_1 / b_0));
-                dirLight.color = Color.Lerp(eveningColor, dayColor, b_1 / b_0);
-                dirLight.transform.rotation = Quaternion.Lerp(rotationEvening.rotation, rotationDay.rotation, b_1 / b_0);
+                dayEveningMaterial.SetFloat("_Blend", Mathf.Lerp(1, 0, elapsed / spanLength));
+                dirLight.color = Color.Lerp(eveningColor, dayColor, elapsed / spanLength);
+                dirLight.transform.rotation = Quaternion.Lerp(rotationEvening.rotation, rotationDay.rotation, elapsed / spanLength);
             }
             else if (currentTime.hour >= 9 && currentTime.hour < 19)
             {
@@ -218,17 +218,17 @@ namespace AirportTycoon
                 AirportTime hour19 = new AirportTime();
                 hour19.hour = 19;
 
-                float b_0 = hour21.second - hour19.second;
+                float spanLength = hour21.second - hour19.second;
 
                 AirportTime current = new AirportTime();
                 current.hour = currentTime.hour;
                 current.minute = currentTime.minute;
 
-                float b_1 = current.second - hour19.second;
+                float elapsed = current.second - hour19.second;
 
-                dayEveningMaterial.SetFloat("_Blend", Mathf.Lerp(0, 1, b_1 / b_0));
-                dirLight.color = Color.Lerp(dayColor, eveningColor, b_1 / b_0);
-                dirLight.transform.rotation = Quaternion.Lerp(rotationDay.rotation, rotationEvening.rotation, b_1 / b_0);
+                dayEveningMaterial.SetFloat("_Blend", Mathf.Lerp(0, 1, elapsed / spanLength));
+                dirLight.color = Color.Lerp(dayColor, eveningColor, elapsed / spanLength);
+                dirLight.transform.rotation = Quaternion.Lerp(rotationDay.rotation, rotationEvening.rotation, elapsed / spanLength);
             }
             else if (currentTime.hour >= 21 && currentTime.hour < 23)
             {
@@ -240,17 +240,17 @@ namespace AirportTycoon
                 AirportTime hour21 = new AirportTime();
                 hour21.hour = 21;
 
-                float b_0 = hour23.second - hour21.second;
+                float spanLength = hour23.second - hour21.second;
 
                 AirportTime current = new AirportTime();
                 current.hour = currentTime.hour;
                 current.minute = currentTime.minute;
 
-                float b_1 = current.second - hour21.second;
+                float elapsed = current.second - hour21.second;
 
-                eveningNightMaterial.SetFloat("_Blend", Mathf.Lerp(0, 1, b_1 / b_0));
-                dirLight.color = Color.Lerp(eveningColor, nightColor, b_1 / b_0);
-                dirLight.transform.rotation = Quaternion.Lerp(rotationEvening.rotation, rotationNight.rotation, b_1 / b_0);
+                eveningNightMaterial.SetFloat("_Blend", Mathf.Lerp(0, 1, elapsed / spanLength));
+                dirLight.color = Color.Lerp(eveningColor, nightColor, elapsed / spanLength);
+                dirLight.transform.rotation = Quaternion.Lerp(rotationEvening.rotation, rotationNight.rotation, elapsed / spanLength);
             }
             else
             {
@@ -288,7 +288,7 @@ namespace AirportTycoon
             timeOfDay = currentTime.GetTimeOfDay();
             // Syncing the day here stops the first Update from treating the restored day as a new
             // one.
-            curentDay = currentTime.day;
+            currentDay = currentTime.day;
             SetTimeOfDay(timeOfDay);
         }
     }
