@@ -58,10 +58,10 @@ public class AirplaneManager : PreservableObject
 		// Slot 0 keeps its original material; every later slot gets a recoloured copy. The
 		// contract must supply a colour for each slot index up to the material count minus one.
 		for (int i = 1; i < rend.materials.Length; i++) {
-			Color cList = contract.airlaneColors [i];
+			Color color = contract.airlineColors [i];
 			Material m = mat [i];
 			Material mClone = new Material (m);
-			mClone.color = cList;
+			mClone.color = color;
 			mat [i] = mClone;
 		}
 		rend.materials = mat;

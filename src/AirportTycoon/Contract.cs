@@ -12,7 +12,7 @@ namespace AirportTycoon
 	/// </summary>
 	public class Contract : PreservableObject
 	{
-		private int airlaneNumber;
+		private int airlineNumber;
 		private int level;
 		public string airline;
 		public string codename;
@@ -34,9 +34,9 @@ namespace AirportTycoon
 		public int arrivedCount;
 		public AirportTime arrivalTime = new AirportTime();
 
-		public Color[] airlaneColors;
+		public Color[] airlineColors;
 		private float liveTime;
-		private int positionString;
+		private int row;
 		private float stopTime = 0.5f;
 
 		private ContractView contractView;
@@ -63,8 +63,8 @@ namespace AirportTycoon
 		public void NewContract(int Level)
 		{
 			level = Level;
-			airlaneNumber = Random.Range(0, ContractManager.Instance.airlines.Length);
-			airline = ContractManager.Instance.airlines[airlaneNumber].name;
+			airlineNumber = Random.Range(0, ContractManager.Instance.airlines.Length);
+			airline = ContractManager.Instance.airlines[airlineNumber].name;
 			// Random.Range with ints excludes the upper bound, so 65..90 gives three uppercase
 			// letters A to Z.
 			codename = "OMR - " +
@@ -72,7 +72,7 @@ namespace AirportTycoon
 				((char)Random.Range(65, 91)) +
 				((char)Random.Range(65, 91));
 
-			airlaneColors = ContractManager.Instance.airlines[airlaneNumber].colors;
+			airlineColors = ContractManager.Instance.airlines[airlineNumber].colors;
 			airplaneType = ContractManager.Instance.contractLevels[Level].airplaneTypes[Random.Range(0, ContractManager.Instance.contractLevels[Level].airplaneTypes.Length)];
 			timeOfDay = ContractManager.Instance.contractLevels[Level].timeOfDay;
 			peopleArriving = ContractManager.Instance.contractLevels[Level].peopleArriving;
@@ -81,8 +81,8 @@ namespace AirportTycoon
 
 			// The duration is cut down to whole 15-minute timetable slots. For example, a roll of
 			// 52.7 gives timeCount 3 and bonusTime 45.
-			float roundedBonusTime = Random.Range(ContractManager.Instance.contractLevels[Level].bonusTime.x, ContractManager.Instance.contractLevels[Level].bonusTime.y);
-			timeCount = (int)(roundedBonusTime / 15);
+			float rolledBonusTime = Random.Range(ContractManager.Instance.contractLevels[Level].bonusTime.x, ContractManager.Instance.contractLevels[Level].bonusTime.y);
+			timeCount = (int)(rolledBonusTime / 15);
 			bonusTime = timeCount * 15;
 
 			bonusMoney = (int)Random.Range(ContractManager.Instance.contractLevels[Level].bonusMoney.x, ContractManager.Instance.contractLevels[Level].bonusMoney.y);
@@ -104,9 +104,9 @@ namespace AirportTycoon
 			airplaneCount = Random.Range((int)ContractManager.Instance.contractLevels[Level].airplaneCount.x, (int)ContractManager.Instance.contractLevels[Level].airplaneCount.y + 1);
 			arrivedCount = 0;
 
-			GameObject tmp = Instantiate(ContractManager.Instance.contractPrefab, ContractManager.Instance.contracts);
-			tmp.SetActive(true);
-			contractView = tmp.GetComponent<ContractView>();
+			GameObject card = Instantiate(ContractManager.Instance.contractPrefab, ContractManager.Instance.contracts);
+			card.SetActive(true);
+			contractView = card.GetComponent<ContractView>();
 			contractView.airlines.text = airline;
 			contractView.codename.text = codename;
 			contractView.starsLevel.text = starsLevel.ToString();
@@ -114,8 +114,8 @@ namespace AirportTycoon
 
 
 			// airplaneType is 1-based, so the type array is indexed with airplaneType - 1.
-			int planeCount = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
-			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
+			int planeIndex = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
+			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeIndex], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
             // The preview model is display only, so its Airplane behaviour is stripped and it
             // never acts as a real flight.
             Destroy(planeObj.GetComponent<Airplane>());
@@ -129,16 +129,16 @@ namespace AirportTycoon
 			// the end for the colours to show.
 			Material[] mat = rend.materials;
 			// Material 0 keeps its original look. Each later slot takes the airline colour with
-			// the same index, so airlaneColors needs at least as many entries as the renderer has
+			// the same index, so airlineColors needs at least as many entries as the renderer has
 			// materials.
 			for(int i = 1; i < rend.materials.Length; i++)
 			{
-				Color color = airlaneColors[i];
+				Color color = airlineColors[i];
 				Material oldMat = mat [i];
 
-				Material tmpMat = new Material (oldMat);
-				tmpMat.color = color;
-				mat [i] = tmpMat;
+				Material tinted = new Material (oldMat);
+				tinted.color = color;
+				mat [i] = tinted;
 			}
 
 			// The preview starts hidden; Update shows it only while this contract is the current
@@ -224,12 +224,12 @@ namespace AirportTycoon
 		{
 			applyContractView.contract = this;
 
-			ApplyContractView[] tmp = applyContractView.transform.GetComponentsInChildren<ApplyContractView>();
-			if (tmp.Length > 0) {
+			ApplyContractView[] views = applyContractView.transform.GetComponentsInChildren<ApplyContractView>();
+			if (views.Length > 0) {
 				// The two side copies sit one container width to the left and right, so a block
 				// that wraps past midnight shows on both edges of the grid.
-				tmp [1].GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
-				tmp [2].GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				views [1].GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				views [2].GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
 			}
 
 			DrawView(applyContractView, arrivalTime);
@@ -398,9 +398,9 @@ namespace AirportTycoon
 		/// </summary>
 		public void ApplyContract()
 		{
-			GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
-			tmp.SetActive(true);
-			applyContractView = tmp.GetComponent<ApplyContractView>();
+			GameObject card = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
+			card.SetActive(true);
+			applyContractView = card.GetComponent<ApplyContractView>();
 			applyContractView.contract = this;
 		}
 
@@ -422,29 +422,29 @@ namespace AirportTycoon
 			else
 				deltaPosition = Vector3.zero;
 
-			GameObject tmp = Instantiate(applyContractView.gameObject, ContractManager.Instance.sheduleContent);
-			dublicateContractView = tmp.GetComponent<ApplyContractView> ();
+			GameObject card = Instantiate(applyContractView.gameObject, ContractManager.Instance.sheduleContent);
+			dublicateContractView = card.GetComponent<ApplyContractView> ();
 
 			// A fresh card has three children. The two extra copies are added once, so they are
 			// not added again when a copy of a scheduled block is made.
 			if (dublicateContractView.transform.childCount == 3) {
-				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
-				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
-				goodview1.SetActive (true);
-				goodview2.SetActive (true);
+				GameObject leftCopy = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
+				GameObject rightCopy = Instantiate (ContractManager.Instance.applyContractPrefab, dublicateContractView.transform);
+				leftCopy.SetActive (true);
+				rightCopy.SetActive (true);
 
-				goodview1.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-				goodview1.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
-				goodview2.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-				goodview2.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+				leftCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+				leftCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+				rightCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+				rightCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
 
-				goodview1.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
-				goodview2.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				leftCopy.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				rightCopy.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
 			}
 
-			ApplyContractView[] contracts = dublicateContractView.GetComponentsInChildren<ApplyContractView> ();
-			foreach (ApplyContractView contr in contracts) {
-				contr.contract = this;
+			ApplyContractView[] views = dublicateContractView.GetComponentsInChildren<ApplyContractView> ();
+			foreach (ApplyContractView view in views) {
+				view.contract = this;
 			}
 			// The dragged copy must not catch raycasts, otherwise the timetable slot under the
 			// cursor would never register as currentPoint.
@@ -464,35 +464,34 @@ namespace AirportTycoon
 		}
 
 		/// <summary>
-		/// Places a view centred on its booked slots in row positionString. Each slot is 15
+		/// Places a view centred on its booked slots in its row. Each slot is 15
 		/// minutes, so second 5400 starts at slot 6.
 		/// </summary>
 		public void DrawView(ApplyContractView applyContractView,AirportTime airportTime)
 		{
-			int line = positionString;
 			int start = (int)((airportTime.second)/(15*60));
 			int end = timeCount + start;
 
 			// A negative start means the block began on the previous day. Its left edge is placed
 			// that many slot widths before slot 0.
 			if (start < 0) {
-				applyContractView.transform.position = ContractManager.Instance.points[0, line].transform.position 
+				applyContractView.transform.position = ContractManager.Instance.points[0, row].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.points[end, line].transform.position
-						- (ContractManager.Instance.points[0, line].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, row].transform.position
+						- (ContractManager.Instance.points[0, row].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 
 			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
-				applyContractView.transform.position = ContractManager.Instance.points[start, line].transform.position +
-					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, line].transform.position +
+				applyContractView.transform.position = ContractManager.Instance.points[start, row].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, row].transform.position +
 						new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) *
 						(end - ContractManager.Instance.points.GetLength(0)) -
-						ContractManager.Instance.points[start, line].transform.position)
+						ContractManager.Instance.points[start, row].transform.position)
 					/ 2;
 				applyContractView.transform.position += new Vector3(1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
 			} else {
-				applyContractView.transform.position = ContractManager.Instance.points[start, line].transform.position +
-					(ContractManager.Instance.points[end, line].transform.position -
-						ContractManager.Instance.points[start, line].transform.position)
+				applyContractView.transform.position = ContractManager.Instance.points[start, row].transform.position +
+					(ContractManager.Instance.points[end, row].transform.position -
+						ContractManager.Instance.points[start, row].transform.position)
 					/ 2;
 			}
 
@@ -509,53 +508,52 @@ namespace AirportTycoon
 		{
 			dublicateContractView.transform.SetParent (ContractManager.Instance.container);
 
-			int positionString = this.positionString;
 			int start = (int)(airportTime.second/(15*60));
 			int end = timeCount + start;
 
 			if (start < 0) {
-				dublicateContractView.transform.position = ContractManager.Instance.points[0, positionString].transform.position 
+				dublicateContractView.transform.position = ContractManager.Instance.points[0, row].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.points[end, positionString].transform.position
-						- (ContractManager.Instance.points[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, row].transform.position
+						- (ContractManager.Instance.points[0, row].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 
 				// A wrapped block claims both the first end slots and the last -start slots. For
 				// example, with 96 slots, start -2 and timeCount 4, it claims slots 0, 1, 94 and
 				// 95.
 				for (int i = 0; i < end; i++) {
-					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 				}
 
 				for (int i = ContractManager.Instance.points.GetLength (0) + start; i < ContractManager.Instance.points.GetLength (0); i++) {
-					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 				}
 
 			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
-				dublicateContractView.transform.position = ContractManager.Instance.points[start, positionString].transform.position +
-					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, positionString].transform.position
+				dublicateContractView.transform.position = ContractManager.Instance.points[start, row].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, row].transform.position
 						+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.points.GetLength(0))
-						- ContractManager.Instance.points[start, positionString].transform.position) / 2;
+						- ContractManager.Instance.points[start, row].transform.position) / 2;
 
 				for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
-					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 				}
 
 				// Overflow past the last slot continues from slot 0. For example, with 96 slots,
 				// start 94 and timeCount 4, it claims 94, 95, 0 and 1.
 				for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
-					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 				}
 
 				dublicateContractView.transform.position += new Vector3 (1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
 
 			} else {
 				for (int i = start; i < end; i++) {
-					ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+					ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 				}
 
-				dublicateContractView.transform.position = ContractManager.Instance.points [start, positionString].transform.position +
-				(ContractManager.Instance.points [end, positionString].transform.position -
-				ContractManager.Instance.points [start, positionString].transform.position) / 2;
+				dublicateContractView.transform.position = ContractManager.Instance.points [start, row].transform.position +
+				(ContractManager.Instance.points [end, row].transform.position -
+				ContractManager.Instance.points [start, row].transform.position) / 2;
 			}
 
 			dublicateContractView.transform.position -= new Vector3(1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
@@ -603,70 +601,68 @@ namespace AirportTycoon
 			int magnitude = (int)(deltaX/ContractManager.Instance.widthShedulePoint);
 
 			int start = ContractManager.Instance.currentPoint.i;
-			int positionString = ContractManager.Instance.currentPoint.j;
+			row = ContractManager.Instance.currentPoint.j;
 
-			this.positionString = positionString;
-
-			int testnumber = 0;
-			int finaltest = 0;
-			bool test = false;
+			int offset = 0;
+			int fitOffset = 0;
+			bool fits = false;
 			// Offsets up to 10 slots are tried in each direction. When both directions fit at the
-			// same distance, the earlier one wins because the later check overwrites finaltest.
-			while (!test && testnumber <= 10) {
-				if(CanPut(start - magnitude + testnumber , start - magnitude + timeCount + testnumber, positionString)) {
-					test = true;
-					finaltest = testnumber;
+			// same distance, the earlier one wins because the later check overwrites fitOffset.
+			while (!fits && offset <= 10) {
+				if(CanPut(start - magnitude + offset , start - magnitude + timeCount + offset, row)) {
+					fits = true;
+					fitOffset = offset;
 				}
 				
-				if(CanPut(start - magnitude - testnumber , start - magnitude + timeCount - testnumber, positionString)) {
-					test = true;
-					finaltest = -testnumber;
+				if(CanPut(start - magnitude - offset , start - magnitude + timeCount - offset, row)) {
+					fits = true;
+					fitOffset = -offset;
 
 				}
 
-				testnumber ++;
+				offset ++;
 			}
 		
 
 
 			// When isContracts is set, the drop goes back to the applied list instead, even if a
 			// slot fit.
-			if (test && !ContractManager.Instance.isContracts) {
+			if (fits && !ContractManager.Instance.isContracts) {
 				dublicateContractView.transform.SetParent (ContractManager.Instance.container);
 
-				start = start - magnitude + finaltest;
+				start = start - magnitude + fitOffset;
 				int end = start + timeCount;
 
 				if (start < 0) {
-					dublicateContractView.transform.position = ContractManager.Instance.points[0, positionString].transform.position 
+					dublicateContractView.transform.position = ContractManager.Instance.points[0, row].transform.position 
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start +
-					(ContractManager.Instance.points[end, positionString].transform.position
-					- (ContractManager.Instance.points[0, positionString].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
+					(ContractManager.Instance.points[end, row].transform.position
+					- (ContractManager.Instance.points[0, row].transform.position + new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * start)) / 2;
 						
 					for (int i = 0; i < end; i++) {
-						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 					}
 					// Wrapped starts are saved as the matching slot late on the same day, so
 					// arrivalTime.second stays within 0 and one day.
 					arrivalTime.second = (ContractManager.Instance.points.GetLength(0) + start)*15*60;
 					for (int i = ContractManager.Instance.points.GetLength (0) + start; i < ContractManager.Instance.points.GetLength (0); i++) {
-						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 					}
 
 				} else if (end >= ContractManager.Instance.points.GetLength(0)) {
-					dublicateContractView.transform.position = ContractManager.Instance.points[start, positionString].transform.position +
-					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, positionString].transform.position
+					dublicateContractView.transform.position = ContractManager.Instance.points[start, row].transform.position +
+					(ContractManager.Instance.points[ContractManager.Instance.points.GetLength(0) - 1, row].transform.position
 					+ new Vector3(ContractManager.Instance.widthShedulePoint, 0, 0) * (end - ContractManager.Instance.points.GetLength(0))
-					- ContractManager.Instance.points[start, positionString].transform.position) / 2;
+					- ContractManager.Instance.points[start, row].transform.position) / 2;
 					
 					arrivalTime.second = start*15*60;
 
 					for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
-						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 					}
 
 					for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
-						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 					}
 
 					dublicateContractView.transform.position += new Vector3 (1, 0, 0) * ContractManager.Instance.widthShedulePoint / 2;
@@ -675,12 +671,12 @@ namespace AirportTycoon
 					arrivalTime.second = start*15*60;
 
 					for (int i = start; i < end; i++) {
-						ContractManager.Instance.points [i, positionString].contractView = dublicateContractView;
+						ContractManager.Instance.points [i, row].contractView = dublicateContractView;
 					}
 
-					dublicateContractView.transform.position = ContractManager.Instance.points [start, positionString].transform.position +
-					(ContractManager.Instance.points [end, positionString].transform.position -
-					ContractManager.Instance.points [start, positionString].transform.position) / 2;
+					dublicateContractView.transform.position = ContractManager.Instance.points [start, row].transform.position +
+					(ContractManager.Instance.points [end, row].transform.position -
+					ContractManager.Instance.points [start, row].transform.position) / 2;
 
 				}
 
@@ -698,12 +694,12 @@ namespace AirportTycoon
 				ContractManager.Instance.MoveToSchedule(this);
 				
 			} else if(ContractManager.Instance.isContracts) {
-				GameObject tmp = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
-				tmp.SetActive(true);
+				GameObject card = Instantiate(ContractManager.Instance.applyContractPrefab, ContractManager.Instance.applyContractsView);
+				card.SetActive(true);
 
 				Destroy(applyContractView.gameObject);
 
-				applyContractView = tmp.GetComponent<ApplyContractView>();
+				applyContractView = card.GetComponent<ApplyContractView>();
 				applyContractView.contract = this;
 
 				Destroy(dublicateContractView.gameObject);
@@ -718,35 +714,35 @@ namespace AirportTycoon
 		}
 		
 		/// <summary>
-		/// Returns true only if every slot the block would cover in row str is free. It uses the
+		/// Returns true only if every slot the block would cover in the row is free. It uses the
 		/// same wrap rules as placement.
 		/// </summary>
-		private bool CanPut(int start, int end, int str)
+		private bool CanPut(int start, int end, int row)
 		{
 			if (start < 0) {
 				for (int i = 0; i < end; i++) {
-					if(!ContractManager.Instance.points [i, str].isActive())
+					if(!ContractManager.Instance.points [i, row].isActive())
 						return false;
 				}
 
 				for (int i = ContractManager.Instance.points.GetLength(0) + start; i < ContractManager.Instance.points.GetLength(0); i++) {
-					if(!ContractManager.Instance.points [i, str].isActive())
+					if(!ContractManager.Instance.points [i, row].isActive())
 						return false;
 				}
 
 			} else if (end >= ContractManager.Instance.points.GetLength(0)) {
 				for (int i = start; i < ContractManager.Instance.points.GetLength (0); i++) {
-					if(!ContractManager.Instance.points [i, str].isActive())
+					if(!ContractManager.Instance.points [i, row].isActive())
 						return false;
 				}
 
 				for (int i = 0; i < end - ContractManager.Instance.points.GetLength (0); i++) {
-					if(!ContractManager.Instance.points [i, str].isActive())
+					if(!ContractManager.Instance.points [i, row].isActive())
 						return false;
 				}
 			} else {
 				for (int i = start; i < end; i++) {
-					if (!ContractManager.Instance.points [i, str].isActive())
+					if (!ContractManager.Instance.points [i, row].isActive())
 						return false;
 				}
 			}
@@ -787,22 +783,22 @@ namespace AirportTycoon
 		/// </summary>
 		protected override string[] PreservedStrings ()
 		{
-			string[] tmp =  new string[14];
-			tmp [0] = SampleCoder.Convert.IntToString (airlaneNumber);
-			tmp [1] = codename;
-			tmp [2] = SampleCoder.Convert.IntToString(airplaneType);
-			tmp [3] = SampleCoder.Convert.IntToString(level);
-			tmp [4] = SampleCoder.Convert.IntToString(bonusTime);
-			tmp [5] = SampleCoder.Convert.IntToString(bonusMoney);
-			tmp [6] = SampleCoder.Convert.IntToString(passengerBonus);
-			tmp [7] = SampleCoder.Convert.IntToString(fine);
-			tmp [8] = SampleCoder.Convert.IntToString(airplaneCount);
-			tmp [9] = SampleCoder.Convert.IntToString(arrivedCount);
-			tmp [10] = SampleCoder.Convert.IntToString(positionString);
-			tmp [11] = SampleCoder.Convert.FloatToString(arrivalTime.second);
-			tmp [12] = SampleCoder.Convert.BoolToString(isArrived);
+			string[] result =  new string[14];
+			result [0] = SampleCoder.Convert.IntToString (airlineNumber);
+			result [1] = codename;
+			result [2] = SampleCoder.Convert.IntToString(airplaneType);
+			result [3] = SampleCoder.Convert.IntToString(level);
+			result [4] = SampleCoder.Convert.IntToString(bonusTime);
+			result [5] = SampleCoder.Convert.IntToString(bonusMoney);
+			result [6] = SampleCoder.Convert.IntToString(passengerBonus);
+			result [7] = SampleCoder.Convert.IntToString(fine);
+			result [8] = SampleCoder.Convert.IntToString(airplaneCount);
+			result [9] = SampleCoder.Convert.IntToString(arrivedCount);
+			result [10] = SampleCoder.Convert.IntToString(row);
+			result [11] = SampleCoder.Convert.FloatToString(arrivalTime.second);
+			result [12] = SampleCoder.Convert.BoolToString(isArrived);
 
-			return tmp;
+			return result;
 		}
 
 		protected override void RestoreStrings (string[] stored)
@@ -810,10 +806,10 @@ namespace AirportTycoon
 			// Level and airline are read first, because the fixed level data and the airline
 			// colours are looked up from them.
 			level = SampleCoder.Convert.StringToInt(stored[3]);
-			airlaneNumber = SampleCoder.Convert.StringToInt(stored[0]);
-			airline = ContractManager.Instance.airlines[airlaneNumber].name;
+			airlineNumber = SampleCoder.Convert.StringToInt(stored[0]);
+			airline = ContractManager.Instance.airlines[airlineNumber].name;
 			codename = stored[1];
-			airlaneColors = ContractManager.Instance.airlines[airlaneNumber].colors;
+			airlineColors = ContractManager.Instance.airlines[airlineNumber].colors;
 			airplaneType = SampleCoder.Convert.StringToInt(stored[2]);
 			timeOfDay = ContractManager.Instance.contractLevels[level].timeOfDay;
 			peopleArriving = ContractManager.Instance.contractLevels[level].peopleArriving;
@@ -832,7 +828,7 @@ namespace AirportTycoon
 			towerLevel = ContractManager.Instance.contractLevels[level].towerLevel;
 			airplaneCount = SampleCoder.Convert.StringToInt(stored[8]);
 			arrivedCount = SampleCoder.Convert.StringToInt(stored[9]);
-			positionString = SampleCoder.Convert.StringToInt(stored[10]);
+			row = SampleCoder.Convert.StringToInt(stored[10]);
 			arrivalTime = new AirportTime();
 			arrivalTime.second = SampleCoder.Convert.StringToFloat(stored[11]);
 			isArrived = SampleCoder.Convert.StringToBool(stored[12]);
@@ -844,8 +840,8 @@ namespace AirportTycoon
 
 			// The preview model is chosen at random again on load, so the restored plane may not
 			// be the variant shown before saving.
-			int planeCount = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
-			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeCount], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
+			int planeIndex = Random.Range(0, AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes.Length);
+			planeObj = Instantiate(AirplaneManager.Instance.airplaneTypes[airplaneType - 1].Airplanes[planeIndex], ContractManager.Instance.planePoint.position, ContractManager.Instance.planePoint.rotation, ContractManager.Instance.planePoint);
 			Destroy(planeObj.GetComponent<Airplane>());
 
 			float size = AirplaneManager.Instance.airplaneTypes.Length - airplaneType + 1;
@@ -854,12 +850,12 @@ namespace AirportTycoon
 			Material[] mat = rend.materials;
 			for(int i = 1; i < mat.Length; i++)
 			{
-				Color color = airlaneColors[i];
+				Color color = airlineColors[i];
 				Material oldMat = mat[i];
 
-				Material tmpMat = new Material(oldMat);
-				tmpMat.color = color;
-				mat[i] = tmpMat;
+				Material tinted = new Material(oldMat);
+				tinted.color = color;
+				mat[i] = tinted;
 			}
 
 			planeObj.SetActive(false);
@@ -876,30 +872,30 @@ namespace AirportTycoon
 				ApplyContract ();
 			} else if (ContractManager.Instance.sheduleContracts.Contains (this)) {
 				Debug.Log ("Load Contract");
-				GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
-				tmp.SetActive (true);
+				GameObject card = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
+				card.SetActive (true);
 
-				applyContractView = tmp.GetComponent<ApplyContractView> ();
+				applyContractView = card.GetComponent<ApplyContractView> ();
 				applyContractView.contract = this;
 
 				if (applyContractView.transform.childCount == 3) {
-					GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
-					GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
-					goodview1.SetActive (true);
-					goodview2.SetActive (true);
+					GameObject leftCopy = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+					GameObject rightCopy = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+					leftCopy.SetActive (true);
+					rightCopy.SetActive (true);
 
-					goodview1.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-					goodview1.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
-					goodview2.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-					goodview2.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+					leftCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+					leftCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+					rightCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+					rightCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
 
-					goodview1.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
-					goodview2.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+					leftCopy.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+					rightCopy.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
 				}
 
-				ApplyContractView[] contracts = applyContractView.GetComponentsInChildren<ApplyContractView> ();
-				foreach (ApplyContractView contr in contracts) {
-					contr.contract = this;
+				ApplyContractView[] views = applyContractView.GetComponentsInChildren<ApplyContractView> ();
+				foreach (ApplyContractView view in views) {
+					view.contract = this;
 				}
 				applyContractView.GetComponent<Image> ().raycastTarget = true;
 
@@ -935,30 +931,30 @@ namespace AirportTycoon
 			arrivalTime.minute = 0;
 
 			Debug.Log("А");
-			GameObject tmp = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
-			tmp.SetActive (true);
+			GameObject card = Instantiate (ContractManager.Instance.applyContractPrefab, ContractManager.Instance.container);
+			card.SetActive (true);
 
-			applyContractView = tmp.GetComponent<ApplyContractView> ();
+			applyContractView = card.GetComponent<ApplyContractView> ();
 			applyContractView.contract = this;
 
 			if (applyContractView.transform.childCount == 3) {
-				GameObject goodview1 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
-				GameObject goodview2 = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
-				goodview1.SetActive (true);
-				goodview2.SetActive (true);
+				GameObject leftCopy = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+				GameObject rightCopy = Instantiate (ContractManager.Instance.applyContractPrefab, applyContractView.transform);
+				leftCopy.SetActive (true);
+				rightCopy.SetActive (true);
 
-				goodview1.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-				goodview1.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
-				goodview2.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
-				goodview2.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+				leftCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+				leftCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
+				rightCopy.GetComponent<RectTransform> ().anchorMax = new Vector2 (0.5f, 0.5f);
+				rightCopy.GetComponent<RectTransform> ().anchorMin = new Vector2 (0.5f, 0.5f);
 
-				goodview1.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
-				goodview2.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				leftCopy.GetComponent<RectTransform> ().anchoredPosition = -new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
+				rightCopy.GetComponent<RectTransform> ().anchoredPosition = new Vector3 (ContractManager.Instance.container.GetComponent<RectTransform> ().rect.width, 0, 0);
 			}
 
-			ApplyContractView[] contracts = applyContractView.GetComponentsInChildren<ApplyContractView> ();
-			foreach (ApplyContractView contr in contracts) {
-				contr.contract = this;
+			ApplyContractView[] views = applyContractView.GetComponentsInChildren<ApplyContractView> ();
+			foreach (ApplyContractView view in views) {
+				view.contract = this;
 			}
 			applyContractView.GetComponent<Image> ().raycastTarget = true;
 

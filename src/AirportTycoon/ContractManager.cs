@@ -291,15 +291,15 @@ namespace AirportTycoon
 		{
 			Debug.Log ("FirstGeneration");
 
-			GameObject contr = new GameObject ("Contract");
-			Contract contra = contr.AddComponent<Contract> ();
-			contra.NewContract (0);
+			GameObject contractObject = new GameObject ("Contract");
+			Contract contract = contractObject.AddComponent<Contract> ();
+			contract.NewContract (0);
 
-			contr.transform.parent = this.gameObject.transform;
-			sheduleContracts.Add (contra);
-			allContracts.Add (contra);
+			contractObject.transform.parent = this.gameObject.transform;
+			sheduleContracts.Add (contract);
+			allContracts.Add (contract);
 
-			contra.FirstContract ();
+			contract.FirstContract ();
 		}
 
 		public void GenerateNewContracts()
@@ -387,13 +387,13 @@ namespace AirportTycoon
 				}
 
 				Debug.Log("New Contracts; Level= "+level);
-				GameObject contr = new GameObject ("Contract");
-				Contract contra = contr.AddComponent<Contract> ();
-				contra.NewContract (level);
+				GameObject contractObject = new GameObject ("Contract");
+				Contract contract = contractObject.AddComponent<Contract> ();
+				contract.NewContract (level);
 
-				contr.transform.parent = this.gameObject.transform;
-				notApplyContracts.Add (contra);
-				allContracts.Add (contra);
+				contractObject.transform.parent = this.gameObject.transform;
+				notApplyContracts.Add (contract);
+				allContracts.Add (contract);
 			}
 		}
 
@@ -634,34 +634,34 @@ namespace AirportTycoon
 		/// </summary>
 		private Contract LoadContract(int type)
 		{
-			GameObject contr = new GameObject ("Contract");
-			Contract contra = contr.AddComponent<Contract> ();
-			contra.NewContract (0);
+			GameObject contractObject = new GameObject ("Contract");
+			Contract contract = contractObject.AddComponent<Contract> ();
+			contract.NewContract (0);
 
-			contr.transform.parent = this.gameObject.transform;
+			contractObject.transform.parent = this.gameObject.transform;
 			if (type == 0) 
 			{
-				notApplyContracts.Add (contra);
+				notApplyContracts.Add (contract);
 			} 
 			else if (type == 1) 
 			{
-				applyContracts.Add (contra);
+				applyContracts.Add (contract);
 			} 
 			else if (type == 2)
 			{
-				sheduleContracts.Add (contra);
+				sheduleContracts.Add (contract);
 			}
 			else if (type == 3)
 			{
-				deleteContracts.Add (contra);
+				deleteContracts.Add (contract);
 			}
-			allContracts.Add (contra);
+			allContracts.Add (contract);
 
 			// Every loaded contract triggers another point-size measurement, and with it the
 			// hiding of scheduleMain.
 			StartCoroutine (waitNextFrame ());
 				
-			return contra;
+			return contract;
 		}
 	}
 }
