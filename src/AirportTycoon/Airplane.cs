@@ -552,8 +552,8 @@ namespace AirportTycoon
                     {
                         // Once on the second takeoff path, the plane frees the last part of its
                         // stand's exit path.
-                        int pathInparts = PathsManager.Instance.MoveToStand.paths[stand.pathOut].parts.Length - 1;
-                        string partName = PathsManager.Instance.MoveToStand.PartName(stand.pathOut, pathInparts);
+                        int lastPart = PathsManager.Instance.MoveToStand.paths[stand.pathOut].parts.Length - 1;
+                        string partName = PathsManager.Instance.MoveToStand.PartName(stand.pathOut, lastPart);
                         PathsManager.Instance.Off(partName);
                     }
                     if (currentPath > 0) { PathsManager.Instance.TakeOffRun.paths[currentPath - 1].engaged = false; }
@@ -662,11 +662,11 @@ namespace AirportTycoon
             baggageMax = SampleCoder.Convert.StringToFloat(stored[16]);
             fuel = SampleCoder.Convert.StringToFloat(stored[17]);
             fuelMax = SampleCoder.Convert.StringToFloat(stored[18]);
-            int tmpstand = SampleCoder.Convert.StringToInt(stored[19]);
+            int standIndex = SampleCoder.Convert.StringToInt(stored[19]);
             // The stand index is taken from the stand's position among its parent's children at
             // save time, so the Stands hierarchy must keep the same order between save and load.
             // Restoring marks the stand engaged so no other plane is sent to it.
-            if (tmpstand >= 0) { stand = AirplaneManager.Instance.Stands.GetChild(tmpstand).GetComponent<Stand>(); stand.engaged = true; }
+            if (standIndex >= 0) { stand = AirplaneManager.Instance.Stands.GetChild(standIndex).GetComponent<Stand>(); stand.engaged = true; }
             else { stand = null; }
 
             pathCoord = SampleCoder.Convert.StringToVec(stored[21]);
@@ -685,28 +685,28 @@ namespace AirportTycoon
             // The state is applied only after the position and flags are restored, because setting
             // currentState runs the start handler of the new state, and that handler reads
             // Loading, waitNextPath and stand.
-            AirplaneStates tmpState = (AirplaneStates)SampleCoder.Convert.StringToInt(stored[20]);
+            AirplaneStates savedState = (AirplaneStates)SampleCoder.Convert.StringToInt(stored[20]);
             // A plane saved while choosing a stand still occupies the last apron path, so that
             // path is marked engaged again.
-            if (tmpState == AirplaneStates.CHOOSE_A_STAND) { PathsManager.Instance.MoveToApron.paths[PathsManager.Instance.MoveToApron.paths.Length - 1].engaged = true; }
+            if (savedState == AirplaneStates.CHOOSE_A_STAND) { PathsManager.Instance.MoveToApron.paths[PathsManager.Instance.MoveToApron.paths.Length - 1].engaged = true; }
             else
             {
                 // A plane saved in MOVING_TO_APRON while MovingToApronStart is set is put back to
                 // LANDING at path 0, part 0, and runs its landing again with Loading cleared.
-                if (tmpState == AirplaneStates.MOVING_TO_APRON) { if (MovingToApronStart) { tmpState = AirplaneStates.LANDING; currentPath = 0; currentPart = 0; Loading = false; } }
+                if (savedState == AirplaneStates.MOVING_TO_APRON) { if (MovingToApronStart) { savedState = AirplaneStates.LANDING; currentPath = 0; currentPart = 0; Loading = false; } }
                 else
                 {
-                    if (tmpState == AirplaneStates.LANDING) { Loading = false; }
-                    else { if (tmpState == AirplaneStates.ARRIVAL) { Loading = false; } }
+                    if (savedState == AirplaneStates.LANDING) { Loading = false; }
+                    else { if (savedState == AirplaneStates.ARRIVAL) { Loading = false; } }
                 }
             }
 
-            currentState = tmpState;
+            currentState = savedState;
             // Forcing waitNextPath makes the state's update call WaitNextPath, which retries the
             // current path on the next frame.
             waitNextPath = true;
 
-            Color[] materials =  SampleCoder.Convert.StringToColors(stored[24]);
+            Color[] colors =  SampleCoder.Convert.StringToColors(stored[24]);
             MeshRenderer comp = gameObject.GetComponent<MeshRenderer>();
             Material[] newmaterials = comp.materials;
             // Index 0 keeps its shared material. Each later slot is copied and tinted from the
@@ -714,9 +714,9 @@ namespace AirportTycoon
             for (int i = 1; i < comp.materials.Length; i++)
             {
                 Material item = newmaterials[i];
-                Material child = new Material(item);
-                child.color = materials[i - 1];
-                newmaterials[i] = child;
+                Material tinted = new Material(item);
+                tinted.color = colors[i - 1];
+                newmaterials[i] = tinted;
             }
             myModel.GetComponent<MeshRenderer>().materials = newmaterials;
             comp.materials = newmaterials;

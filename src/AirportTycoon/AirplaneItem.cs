@@ -83,8 +83,8 @@ namespace AirportTycoon
         }
         protected override void RestoreStrings(string[] stored)
         {
-            int tmpairplane = SampleCoder.Convert.StringToInt(stored[0]);
-            if (tmpairplane >= 0) { _airplane = AirplaneManager.Instance.allAirplanes[tmpairplane];}
+            int airplaneIndex = SampleCoder.Convert.StringToInt(stored[0]);
+            if (airplaneIndex >= 0) { _airplane = AirplaneManager.Instance.allAirplanes[airplaneIndex];}
             else { _airplane = null; }
             engaged = SampleCoder.Convert.StringToBool(stored[1]);
             stage = (Shop.StagesOfLoading)SampleCoder.Convert.StringToInt(stored[2]);

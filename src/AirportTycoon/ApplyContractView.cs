@@ -6,7 +6,7 @@ namespace AirportTycoon
 		public Text airlanes;
 		public Text codename;
 		public Text bonusTime;
-		private int it;
+		private int setCount;
 		private Contract _contract;
 		public Contract contract{
 			get{ return _contract; }
@@ -28,7 +28,7 @@ namespace AirportTycoon
 				// Width grows with the slot length. For example, a point width of 40 and a
 				// timeCount of 3 give 120.
 				rect.sizeDelta = new Vector2 (ContractManager.Instance.widthShedulePointCanvas*value.timeCount, ContractManager.Instance.heigthShedulePointCanvas); 
-				it++;
+				setCount++;
 				_contract = value;
 			}
 		}

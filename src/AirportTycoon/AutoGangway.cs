@@ -140,10 +140,10 @@ namespace AirportTycoon
         public void AddPeople()
         {
             airplane.people += 1;
-            // The rating bonus is 5% per full 0.2 of rating. For example, a rating of 0.9 gives re
-            // = 4, which earns 1.2 per passenger.
-            int re = (int)(Terminal.Instance.rating / 0.2f);
-            Shop.Instance.money += (1 + (re * 0.05f));
+            // The rating bonus is 5% per full 0.2 of rating. For example, a rating of 0.9 gives
+            // stars = 4, which earns 1.2 per passenger.
+            int stars = (int)(Terminal.Instance.rating / 0.2f);
+            Shop.Instance.money += (1 + (stars * 0.05f));
             // Clamped at peopleMax, which ends boarding.
             if (airplane.people >= airplane.peopleMax)
             {

@@ -20,10 +20,10 @@ namespace AirportTycoon
 		public GameObject Smoke, SmokeAndMoney;
 
 		/// <summary>
-		/// Leader flags mark the ladder phase, where only this carrier's own baggage changes and
+		/// Ladder flags mark the ladder phase, where only this carrier's own baggage changes and
 		/// the plane's count is untouched.
 		/// </summary>
-		bool isUploadingLeader, isUnloadingLeader;
+		bool isUploadingLadder, isUnloadingLadder;
 
 		public float baggage;
 		public bool isMoveToUnloading, isMoveToUploading;
@@ -115,8 +115,8 @@ namespace AirportTycoon
 					var pos = new Vector3(Random.Range(-2, 2), 1, Random.Range(-1, 1));
 					// Reward per bag grows with rating: rating 1.0 gives (int)(1.0 / 0.2) = 5, so
 					// 1 + 5 * 0.05 = 1.25 money.
-					var money = (int)(Terminal.Instance.rating / 0.2f);
-					Shop.Instance.money += 1 + money * 0.05f;
+					var stars = (int)(Terminal.Instance.rating / 0.2f);
+					Shop.Instance.money += 1 + stars * 0.05f;
 					// Lifetime is taken from Smoke's duration, not SmokeAndMoney's.
 					Destroy(Instantiate(SmokeAndMoney, Trailer.transform.position + pos, Trailer.transform.rotation), Smoke.GetComponent<ParticleSystem>().main.duration);
 				}
@@ -138,7 +138,7 @@ namespace AirportTycoon
 			}
 			else
 			{
-				if (isUnloadingLeader)
+				if (isUnloadingLadder)
 				{
 					baggage -= Shop.Instance.shopParams.BuggageCarriersUploadingSpeeds[Level - 1] * Time.deltaTime;
 
@@ -153,13 +153,13 @@ namespace AirportTycoon
 					if (baggage <= 0)
 					{
 						baggage = 0;
-						isUnloadingLeader = false;
-						OnUnloadingLeaderEnd();
+						isUnloadingLadder = false;
+						OnUnloadingLadderEnd();
 					}
 				}
 				else
 				{
-					if (isUploadingLeader)
+					if (isUploadingLadder)
 					{
 						baggage += Shop.Instance.shopParams.BuggageCarriersUploadingSpeeds[Level - 1] * Time.deltaTime;
 
@@ -176,8 +176,8 @@ namespace AirportTycoon
 						if (baggage >= airplane.baggageMax)
 						{
 							baggage = airplane.baggageMax;
-							isUploadingLeader = false;
-							OnUploadingLeaderEnd();
+							isUploadingLadder = false;
+							OnUploadingLadderEnd();
 						}
 
 						if (airplane == AirplaneManager.Instance.currentAirplane)
@@ -228,7 +228,7 @@ namespace AirportTycoon
 		/// Sends the tractor to the terminal's baggage ladder. Components missing here are only
 		/// fetched, not enabled, on this call.
 		/// </summary>
-		void MoveToLeader()
+		void MoveToLadder()
 		{
 			if (meshObstacle != null)
 			{
@@ -288,9 +288,9 @@ namespace AirportTycoon
 			ParamUpdate();
 
 			// Set before moving so that EndPath at the ladder turns arrival into the
-			// unloading-at-leader phase.
+			// unloading-at-ladder phase.
 			isMoveToUnloading = true;
-			MoveToLeader();
+			MoveToLadder();
 		}
 
 		void OnUploadingEnd()
@@ -314,7 +314,7 @@ namespace AirportTycoon
 			MoveToBase();
 		}
 
-		void OnUnloadingLeaderEnd()
+		void OnUnloadingLadderEnd()
 		{
 			Trailer.transform.GetChild(0).gameObject.SetActive(true);
 			Trailer.transform.GetChild(1).gameObject.SetActive(false);
@@ -322,7 +322,7 @@ namespace AirportTycoon
 			MoveToBase();
 		}
 
-		void OnUploadingLeaderEnd()
+		void OnUploadingLadderEnd()
 		{
 			// Calls the base directly, skipping this class's SetTarget, which would start another
 			// ladder trip.
@@ -388,7 +388,7 @@ namespace AirportTycoon
 				if (stage == Shop.StagesOfLoading.UploadedBuggage)
 				{
 					isMoveToUploading = true;
-					MoveToLeader();
+					MoveToLadder();
 				}
 			}
 
@@ -451,14 +451,14 @@ namespace AirportTycoon
 			if (isMoveToUnloading)
 			{
 				isMoveToUnloading = false;
-				isUnloadingLeader = true;
+				isUnloadingLadder = true;
 			}
 			else
 			{
 				if (isMoveToUploading)
 				{
 					isMoveToUploading = false;
-					isUploadingLeader = true;
+					isUploadingLadder = true;
 					Trailer.transform.GetChild(0).gameObject.SetActive(false);
 					Trailer.transform.GetChild(1).gameObject.SetActive(true);
 				}
@@ -542,8 +542,8 @@ namespace AirportTycoon
 				extendedVals[i] = baseVals[i];
 			}
 
-			extendedVals[11] = SampleCoder.Convert.BoolToString(isUploadingLeader);
-			extendedVals[12] = SampleCoder.Convert.BoolToString(isUnloadingLeader);
+			extendedVals[11] = SampleCoder.Convert.BoolToString(isUploadingLadder);
+			extendedVals[12] = SampleCoder.Convert.BoolToString(isUnloadingLadder);
 
 			extendedVals[13] = SampleCoder.Convert.FloatToString(baggage);
 
@@ -576,8 +576,8 @@ namespace AirportTycoon
 			// Base restore runs after the trailer exists, since later steps use it.
 			base.RestoreStrings(stored);
 
-			isUploadingLeader = SampleCoder.Convert.StringToBool(stored[11]);
-			isUnloadingLeader = SampleCoder.Convert.StringToBool(stored[12]);
+			isUploadingLadder = SampleCoder.Convert.StringToBool(stored[11]);
+			isUnloadingLadder = SampleCoder.Convert.StringToBool(stored[12]);
 
 			baggage = SampleCoder.Convert.StringToFloat(stored[13]);
 

@@ -69,12 +69,12 @@ namespace AirportTycoon
 		// Arrival times are stored at index 0 and the game time at index 1. RestoreStrings reads
 		// them in the same order.
 		string[] ret = new string[2];
-		List<float> GameKey = new List<float>();
+		List<float> times = new List<float>();
 		for(int i = 0; i < arrivalTimes.Length; i++)
 		{
-			GameKey.Add(arrivalTimes[i]);
+			times.Add(arrivalTimes[i]);
 		}
-		ret[0] = SampleCoder.Convert.ListFloatToString(GameKey);
+		ret[0] = SampleCoder.Convert.ListFloatToString(times);
 		ret[1] = SampleCoder.Convert.FloatToString(time);
 
 		return ret;

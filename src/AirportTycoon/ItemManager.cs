@@ -61,7 +61,7 @@ namespace AirportTycoon
         /// </summary>
         /// <param name="NumberGangway">Номер предмета</param>
         /// <returns></returns>
-        public AirplaneItem NewItem2(int NumberGangway)
+        public AirplaneItem NewItemByNumber(int NumberGangway)
         {
             // The slot is the first bought one that has no item yet; allItems is indexed by slot,
             // with null at the slots not bought.
@@ -103,7 +103,7 @@ namespace AirportTycoon
         public AirplaneItem NewItem()
         {
             // Unity's int Random.Range excludes the max, so every prefab index can be chosen.
-            return NewItem2(Random.Range(0, ItemPrefabs.Length));
+            return NewItemByNumber(Random.Range(0, ItemPrefabs.Length));
         }
 
 

@@ -86,18 +86,18 @@ namespace AirportTycoon
                 SetLevel(level);
                 // Children are collected before any is destroyed because Destroy is deferred, and
                 // this avoids indexing a changing child list.
-                GameObject[] childs = new GameObject[itemPrefab.transform.parent.childCount];
-                for (int i = 0; i < childs.Length; i++)
+                GameObject[] children = new GameObject[itemPrefab.transform.parent.childCount];
+                for (int i = 0; i < children.Length; i++)
                 {
-                    childs[i] = itemPrefab.transform.parent.GetChild(i).gameObject;
+                    children[i] = itemPrefab.transform.parent.GetChild(i).gameObject;
                 }
 
-                for (int i = 0; i < childs.Length; i++)
+                for (int i = 0; i < children.Length; i++)
                 {
                     // The inactive child is itemPrefab itself, the template, so only the clones
                     // from the last draw are removed.
-                    if (childs[i].activeInHierarchy)
-                        Destroy(childs[i]);
+                    if (children[i].activeInHierarchy)
+                        Destroy(children[i]);
                 }
 
 
@@ -109,10 +109,10 @@ namespace AirportTycoon
                  if (level<=4)
                     {
                         
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         // The update price shown is the cost to leave the current level, e.g.
                         // level 2 reads PricesUpdate...[2].
@@ -128,19 +128,19 @@ namespace AirportTycoon
                     MainImage.sprite = Shop.Instance.shopParams.AutoLaddersManager.allItems[Number].sprite;
                    if (level<=4)
                     {
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         float val = Shop.Instance.shopParams.SpeedAutoLadders[level];
                         image.sprite = Shop.Instance.shopParams.speedAutoLaddersImage;
                         text.text = val.ToString();
 
-                        it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        text = it.GetComponentInChildren<Text>();
-                        image = it.GetComponentInChildren<Image>();
+                        row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        text = row.GetComponentInChildren<Text>();
+                        image = row.GetComponentInChildren<Image>();
 
                         // price is set alongside the last stat row; the earlier rows only display
                         // values.
@@ -156,29 +156,29 @@ namespace AirportTycoon
                     MainImage.sprite = Shop.Instance.shopParams.RefuelersManager.allItems[Number].sprite;
                     if (level <= 4)
                     {
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         float val = Shop.Instance.shopParams.CapacityRefuelers[level];
                         image.sprite = Shop.Instance.shopParams.capacityRefuelersImage;
                         text.text = val.ToString();
 
                        
-                        it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        text = it.GetComponentInChildren<Text>();
-                        image = it.GetComponentInChildren<Image>();
+                        row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        text = row.GetComponentInChildren<Text>();
+                        image = row.GetComponentInChildren<Image>();
 
                         val = Shop.Instance.shopParams.RefuelersLoadingSpeeds[level];
                         image.sprite = Shop.Instance.shopParams.refuelersLoadingSpeedsImage;
                         text.text = val.ToString();
 
-                        it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        text = it.GetComponentInChildren<Text>();
-                        image = it.GetComponentInChildren<Image>();
+                        row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        text = row.GetComponentInChildren<Text>();
+                        image = row.GetComponentInChildren<Image>();
 
                         price = Shop.Instance.shopParams.PricesUpdateRefuelers[level];
                         val = Shop.Instance.shopParams.SpeedRefuelers[level];
@@ -192,10 +192,10 @@ namespace AirportTycoon
                     MainImage.sprite = Shop.Instance.shopParams.BuggageCarriersManager.allItems[Number].sprite;
                     if (level <= 4)
                     {
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         price = Shop.Instance.shopParams.PricesUpdateBuggageCarriers[level];
                         float val = Shop.Instance.shopParams.SpeedBuggageCarriers[level];
@@ -209,18 +209,18 @@ namespace AirportTycoon
                     MainImage.sprite = Shop.Instance.shopParams.TerminalSprite;
                     if (level <= 4)
                     {
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         float val = Shop.Instance.shopParams.CapacityTerminal[level];
                         image.sprite = Shop.Instance.shopParams.capacityTerminalImage;
                         text.text = val.ToString();
-                        it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        text = it.GetComponentInChildren<Text>();
-                        image = it.GetComponentInChildren<Image>();
+                        row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        text = row.GetComponentInChildren<Text>();
+                        image = row.GetComponentInChildren<Image>();
 
                         price = Shop.Instance.shopParams.PricesUpdateTerminal[level];
                         val = Shop.Instance.shopParams.TerminalUploadingSpeeds[level];
@@ -234,10 +234,10 @@ namespace AirportTycoon
                     MainImage.sprite = Shop.Instance.shopParams.TowerSprite;
                     if (level <= 4)
                     {
-                        GameObject it = Instantiate(itemPrefab, itemPrefab.transform.parent);
-                        it.SetActive(true);
-                        Text text = it.GetComponentInChildren<Text>();
-                        Image image = it.GetComponentInChildren<Image>();
+                        GameObject row = Instantiate(itemPrefab, itemPrefab.transform.parent);
+                        row.SetActive(true);
+                        Text text = row.GetComponentInChildren<Text>();
+                        Image image = row.GetComponentInChildren<Image>();
 
                         price = Shop.Instance.shopParams.PricesUpdateTower[level];
                         float val = Shop.Instance.shopParams.SpeedAirplane[level];

@@ -84,12 +84,12 @@ namespace AirportTycoon
             // remaining room. For example, capacity 30 with 12 reserved leaves 18 free.
             if (GetPassengers() > MaxPassengers)
             {
-                float last = 0;
+                float reserved = 0;
                 for(int i=0;i< AirplaneManager.Instance.allAirplanes.Count; i++)
                 {
-                    last += AirplaneManager.Instance.allAirplanes[i].reservedPassengers;
+                    reserved += AirplaneManager.Instance.allAirplanes[i].reservedPassengers;
                 }
-                Passengers = MaxPassengers - last;
+                Passengers = MaxPassengers - reserved;
             }
             ParamUpdate();
             PassangersText.text = ((int)GetPassengers()).ToString() + "/" + Shop.Instance.shopParams.CapacityTerminal[Level - 1];
@@ -100,12 +100,12 @@ namespace AirportTycoon
         /// </summary>
         public float GetPassengers()
         {
-            float last = Passengers;
+            float total = Passengers;
             for (int i = 0; i < AirplaneManager.Instance.allAirplanes.Count; i++)
             {
-                last += AirplaneManager.Instance.allAirplanes[i].reservedPassengers;
+                total += AirplaneManager.Instance.allAirplanes[i].reservedPassengers;
             }
-            return last;
+            return total;
         }
 
         /// <summary>
