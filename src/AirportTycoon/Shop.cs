@@ -99,15 +99,15 @@ namespace AirportTycoon
 
       for (var i = 0; i < stands.Length; i++)
       {
-        if (isBuy(0, i))
+        if (isBuy((int)ShopWindows.TelescopicLadders, i))
         {
           stands[i].isTelescopicLadder = true;
-          stands[i].telescopicLadder.GetComponent<AirplaneItem>().Level = getItemLevel (0, i);
+          stands[i].telescopicLadder.GetComponent<AirplaneItem>().Level = getItemLevel ((int)ShopWindows.TelescopicLadders, i);
         }
       }
 
-      shopParams.Terminal.Level = getItemLevel(4, 0);
-      shopParams.Tower.Level = getItemLevel(5, 0);
+      shopParams.Terminal.Level = getItemLevel((int)ShopWindows.Terminal, 0);
+      shopParams.Tower.Level = getItemLevel((int)ShopWindows.Tower, 0);
     }
 
     void Start()
@@ -233,30 +233,30 @@ namespace AirportTycoon
           if (levelItems[item][number] == 1)
           {
             AnalyticsWizard.Instance.BuyItem (item + 1, number + 1);
-            if (item == 0)
+            if (item == (int)ShopWindows.TelescopicLadders)
               stands[number].isTelescopicLadder = true;
-            if (item == 1)
+            if (item == (int)ShopWindows.AutoLadders)
               shopParams.AutoLaddersManager.NewItem();
-            if (item == 2)
+            if (item == (int)ShopWindows.Refuelers)
               shopParams.RefuelersManager.NewItem();
-            if (item == 3)
+            if (item == (int)ShopWindows.BuggageCarriers)
               shopParams.BuggageCarriersManager.NewItem();
           }
           else
           {
             // Reports progress as a fraction of the cap. For example, level 3 gives 0.6.
             AnalyticsWizard.Instance.BuyUpgrade (item + 1, number + 1, getItemLevel(item, number) / 5f);
-            if (item == 0)
+            if (item == (int)ShopWindows.TelescopicLadders)
               stands[number].telescopicLadder.GetComponent<AirplaneItem>().Level++;
-            if (item == 1)
+            if (item == (int)ShopWindows.AutoLadders)
               shopParams.AutoLaddersManager.LevelUp (number);
-            if (item == 2)
+            if (item == (int)ShopWindows.Refuelers)
               shopParams.RefuelersManager.LevelUp (number);
-            if (item == 3)
+            if (item == (int)ShopWindows.BuggageCarriers)
               shopParams.BuggageCarriersManager.LevelUp (number);
-            if (item == 4)
+            if (item == (int)ShopWindows.Terminal)
               shopParams.Terminal.Level++;
-            if (item == 5)
+            if (item == (int)ShopWindows.Tower)
               shopParams.Tower.Level++;
           }
 
