@@ -122,7 +122,7 @@ namespace AirportTycoon
             // One list of subjects, the bought items in slot order. RestoreSubjects relies on that
             // order.
             return new List<PreservableObject>[]{
-                allItems.Where(w => w != null).Select((AirplaneItem w) => { return w as PreservableObject; }).ToList()
+                allItems.Where(w => w != null).Select(w => (PreservableObject)w).ToList()
         };
         }
 
